@@ -1,0 +1,79 @@
+using System;
+using Android.Provider;
+using Android.Telephony;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Selvenor.Smartscan.Helpers;
+using Selvenor.Smartscan.Models;
+using Xamarin.Forms;
+
+namespace Selvenor.Smartscan.Droid.Services
+{
+    public class AuthService : IAuthService
+    {
+        public Android.Content.Context AppContext
+        {
+            get;
+            set;
+        }
+
+        private string GetMAC()
+        {
+            try
+            {
+                if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.P)
+                {
+                    return "02:00:00:00:00:00";
+                }
+                else if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
+                {
+                    var wifiMan = (Android.Net.Wifi.WifiManager)this.AppContext.GetSystemService(Android.Content.Context.WifiService);
+                    var mac = wifiMan.ConnectionInfo.MacAddress;
+                    return $"{mac}";
+                }
+                else
+                {
+                    var wifiMan = (Android.Net.Wifi.WifiManager)this.AppContext.GetSystemService(Android.Content.Context.WifiService);
+                    var mac = wifiMan.ConnectionInfo.MacAddress;
+                    return $"{mac}";
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex.Message);
+                return string.Empty;
+            }
+        }
+
+        public User Authenticate(string username, string password)
+        {
+            var mac = GetMAC();
+
+            var ms = DependencyService.Resolve<ISyncService>() as SyncService;
+
+            if (ms == null)
+                throw new Exception();
+
+            var t = ms.GetRemoteDataAsync<User>($"Api/Security/PerformUserLogon?username={Uri.EscapeDataString(username ?? string.Empty)}&password={Uri.EscapeDataString(password ?? string.Empty)}&macAddress={Uri.EscapeDataString(mac ?? string.Empty)}");
+
+            var appVersion = Helpers.Settings.AppVersionDisplay();
+
+            var result = default(User);
+
+            if (!t.IsFaulted && !t.IsCanceled)
+            {
+                t.Wait();
+                result = t.Result;
+                if (result != null &&
+                    !result.UserName.Equals("Internal Server Error", StringComparison.OrdinalIgnoreCase) &&
+                    !result.UserName.Equals("anonymousUser", StringComparison.OrdinalIgnoreCase))
+                {
+                    Settings.AuthToken = Helpers.Crypto.Encrypt($"{username.ToLower()}|{mac.ToString().ToLower()}|{appVersion}", SiteDefs.Secret);
+                }
+            }
+
+            return result;
+        }
+
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Threading.Tasks;
+
+namespace Selvenor.Smartscan.Droid.Services
+{
+    public class BarcodeService : IBarcodeService
+    {
+       public async Task<string> Scan(INavigationService navigationService)
+        {
+            try
+            {
+                var overlayView = new ZXing.Net.Mobile.Forms.ZXingDefaultOverlay
+                {
+                    TopText = "Hold your phone up to the barcode",
+                    BottomText = " ",
+                    ShowFlashButton = true
+                };
+
+                var scanPage = new ZXing.Net.Mobile.Forms.ZXingScannerPage(customOverlay: overlayView);
+
+                return await App.Current.MainPage.Navigation.PushModalAsync(scanPage).ContinueWith(async (t) =>
+                {
+                    ZXing.Result barcodeReader = default(ZXing.Result);
+
+                    var completeEvent = new System.Threading.ManualResetEvent(false);
+                    scanPage.OnScanResult += async (result) =>
+                    {
+                        barcodeReader = result;
+                        completeEvent.Set();
+                    };
+
+                    return await Task.Run(() =>
+                    {
+                        while (true)
+                        {
+                            System.Threading.Thread.Sleep(500);
+                            if (barcodeReader != default(ZXing.Result))
+                            {
+                                completeEvent.WaitOne();
+
+                                // Pop the page and show the result
+                                App.Current.MainPage.Navigation.PopModalAsync(false);
+                                return barcodeReader.Text;
+                            }
+                        }
+                    },
+                     System.Threading.CancellationToken.None,
+                     TaskCreationOptions.None,
+                     TaskScheduler.Default);
+                }).Unwrap();
+            }
+            catch(Exception ex)
+            {
+                return null;
+            }
+        }
+    }
+}

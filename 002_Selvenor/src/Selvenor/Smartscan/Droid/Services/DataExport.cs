@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace Selvenor.Smartscan.Droid.Services
+{
+    class DataExport : IDataExport
+    {
+        public async Task<string> Process()
+        {
+            string backupFilepath = await Task.Run(() => 
+			{
+                var backupFolderpath = Android.OS.Environment.ExternalStorageDirectory.Path;
+
+				if (!Directory.Exists(backupFolderpath))
+				{
+					return null;
+				}
+				
+				var nowTime = DateTimeOffset.UtcNow.ToString("yyyyMMdd_HHmmss", System.Globalization.CultureInfo.InvariantCulture);
+		
+				var dbName = "scdb.sqlite".Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+				var dbFilename = $"{dbName[0]}_{ViewModels.SessionViewModel.Tenant.Acronym}_{nowTime}.{dbName[1]}.bak";
+				var dbBackupFilepath = Path.Combine(backupFolderpath, dbFilename);	
+				var docsFolderpath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+				var docsDbFilepath = Path.Combine(docsFolderpath, "scdb.sqlite");
+				File.Copy(docsDbFilepath, dbBackupFilepath);
+
+				return dbBackupFilepath;
+			});
+
+            return backupFilepath;
+        }
+    }
+}

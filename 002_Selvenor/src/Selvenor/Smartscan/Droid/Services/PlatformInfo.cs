@@ -1,0 +1,22 @@
+using Android.Content;
+using Android.Content.PM;
+using Xamarin.Forms;
+using Selvenor.Smartscan.Droid.Services;
+
+namespace Selvenor.Smartscan.Droid.Services
+{
+    public class PlatformInfo : IPlatformInfo
+    {
+        public string DeviceModel => $"{Android.OS.Build.Manufacturer} {Android.OS.Build.Model}";
+        public string OSVersion => Android.OS.Build.VERSION.Release;
+
+        public string AppVersion
+        {
+            get
+            {
+                var context = Forms.Context;
+                return context.PackageManager.GetPackageInfo(context.PackageName, 0).VersionName;
+            }
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Threading.Tasks;
+using Android.App;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using Xamarin.Forms;
+
+namespace Selvenor.Smartscan.Droid.Services
+{
+    [Service]
+    public class SyncNativeService : Service
+    {
+        System.Threading.CancellationTokenSource cts;
+
+        public override IBinder OnBind(Android.Content.Intent intent)
+        {
+            return null;
+        }
+
+        public override StartCommandResult OnStartCommand(Android.Content.Intent intent, StartCommandFlags flags, int startId)
+        {
+            // Create a new token source for this sync execution
+            cts = new System.Threading.CancellationTokenSource();
+            var syncService = Xamarin.Forms.DependencyService.Get<ISyncService>();
+
+            string username = intent.GetStringExtra("username");
+            string password = intent.GetStringExtra("password");
+            int tenantId = intent.GetIntExtra("tenantId", 0);
+
+            Task.Run(async () =>
+            {
+                try
+                {
+                    await syncService.SyncAsync(username, password, tenantId);
+                }
+                catch (Android.OS.OperationCanceledException)
+                {
+                }
+                finally
+                {
+                    if (cts.IsCancellationRequested)
+                    {
+                        var message = new System.OperationCanceledException("Sync operation canceled");
+                        MessagingCenter.Send(syncService, "SyncError", message);
+                    }
+                }
+
+            }, cts.Token);
+
+            return StartCommandResult.Sticky;
+        }
+
+        public override void OnDestroy()
+        {
+            if (cts != null)
+            {
+                cts.Token.ThrowIfCancellationRequested();
+                cts.Cancel();
+            }
+            base.OnDestroy();
+        }
+    }
+}

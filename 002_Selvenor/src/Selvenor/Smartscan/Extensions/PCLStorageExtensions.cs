@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using PCLStorage;
+
+namespace Selvenor.Smartscan.Extensions
+{
+    public static class PCLStorageExtensions
+    {
+        /// <summary>
+        /// Splits a full path such as "/files/docs/a.jpg" into folder "/files/docs" and name
+        /// "a.jpg".
+        /// </summary>
+        public static async Task CopyToAsync(this IFile source, string destinationPath, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            var destinationFolder = Path.GetDirectoryName(destinationPath);
+            var destinationFilename = Path.GetFileName(destinationPath);
+
+            await CopyToAsync(source, destinationFolder, destinationFilename, cancellationToken);
+        }
+
+        public static async Task CopyToAsync(this IFile source, string destinationPath, string destinationFilename, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            // If no folder exists at that path, only its last segment is created under local
+            // storage, so "/x/docs" becomes LocalStorage/docs.
+            var destFolder = (await FileSystem.Current.GetFolderFromPathAsync(destinationPath, cancellationToken)) ?? await FileSystem.Current.LocalStorage.CreateFolderAsync(Path.GetFileName(destinationPath), CreationCollisionOption.OpenIfExists, cancellationToken);
+
+            // A null filename keeps the source file's name.
+            destinationFilename = destinationFilename ?? source.Name;
+            // Throws IOException rather than overwrite an existing file.
+            if (await destFolder.CheckExistsAsync(destinationFilename, cancellationToken) != ExistenceCheckResult.NotFound) throw new IOException("File already exists.");
+
+            var destFile = await destFolder.CreateFileAsync(destinationFilename, CreationCollisionOption.FailIfExists, cancellationToken);
+            // Copies with a 100-byte buffer; both streams are disposed even if the copy fails.
+            using (var src = await source.OpenAsync(FileAccess.Read, cancellationToken))
+            using (var dest = await destFile.OpenAsync(FileAccess.ReadAndWrite, cancellationToken))
+                await src.CopyToAsync(dest, 100, cancellationToken);
+        }
+    }
+}

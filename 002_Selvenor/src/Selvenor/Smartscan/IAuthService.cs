@@ -1,0 +1,9 @@
+using Selvenor.Smartscan.Models;
+
+namespace Selvenor.Smartscan
+{
+    public interface IAuthService
+    {
+        User Authenticate(string username, string password);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Selvenor.Smartscan
+{
+    public interface IBarcodeService
+    {
+        Task<string> Scan(INavigationService navigationService);
+    }
+}

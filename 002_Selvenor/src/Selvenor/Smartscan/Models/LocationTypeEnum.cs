@@ -1,0 +1,8 @@
+namespace Selvenor.Smartscan.Models
+{
+    public enum LocationTypeEnum
+    {
+        Location = 1,
+        SubLocation = 2
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+using Selvenor.Smartscan.Models;
+
+namespace Selvenor.Smartscan.ViewModels
+{
+    public class ExtFieldDto
+    {
+        public int Id { get; set; }
+
+        [Display(Name = "Description")]
+        public string Description { get; set; }
+    }
+}

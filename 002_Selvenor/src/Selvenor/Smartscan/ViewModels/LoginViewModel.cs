@@ -1,0 +1,160 @@
+using Acr.UserDialogs;
+using Newtonsoft.Json;
+using Selvenor.Smartscan.Models;
+using Selvenor.Smartscan.Utilities;
+using System;
+using System.Net;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace Selvenor.Smartscan.ViewModels
+{
+    /// <summary>
+    /// Sign-in screen; it runs the first sync when none has completed, and otherwise authenticates
+    /// against local data.
+    /// </summary>
+    public class LoginViewModel : BaseViewModel
+    {
+        public const string UsernamePropertyName = "Username";
+        public const string PasswordPropertyName = "Password";
+
+        private readonly IDataManager dataManager;
+
+        Command loginCommand;
+        Command settingsCommand;
+
+        private string password;
+        private string username;
+        private readonly SessionViewModel sessionViewModel;
+
+        public LoginViewModel()
+        {
+            sessionViewModel = SessionViewModel.Instance;
+            dataManager = DependencyService.Get<IDataManager>();
+
+            IsBusy = sessionViewModel.IsBusy;
+            // Detaching before attaching keeps one handler on the shared session even if this view
+            // model is created again.
+            sessionViewModel.IsBusyChanged -= OnMainViewModelIsBusyChanged;
+            sessionViewModel.IsBusyChanged += OnMainViewModelIsBusyChanged;
+
+            // Unsubscribing first keeps at most one subscription for this instance; when the first
+            // sync finishes, login is retried automatically with the entered credentials.
+            MessagingCenter.Unsubscribe<SyncViewModel>(this, "InitialSyncDone");
+            MessagingCenter.Subscribe<SyncViewModel>(this, "InitialSyncDone",
+                async (sender) =>
+                {
+                    await ExecuteLoginCommand();
+                });
+        }
+
+        private void OnMainViewModelIsBusyChanged(object sender, EventArgs eventArgs)
+        {
+            IsBusy = sessionViewModel.IsBusy;
+        }
+
+        public string Username
+        {
+            get { return username; }
+            set { SetProperty(ref username, value, UsernamePropertyName); }
+        }
+
+        public string Password
+        {
+            get { return password; }
+            set { SetProperty(ref password, value, PasswordPropertyName); }
+        }
+
+        #region Commands
+
+        public Command LoginCommand
+        {
+            get
+            {
+                return loginCommand ?? (loginCommand = new Command(
+                    async () => await ExecuteLoginCommand(),
+                    () => !IsBusy && !sessionViewModel.IsBusy));
+            }
+        }
+
+        /// <summary>
+        /// Credentials are kept on the session before the sync starts, because the sync page and
+        /// the "InitialSyncDone" retry both depend on them.
+        /// </summary>
+        protected async Task ExecuteLoginCommand()
+        {
+            try
+            {
+                if (!SessionViewModel.InitialSyncDone())
+                {
+                    var confirmResult = await Dialog.ConfirmAsync("Initial sync required. Would you want to proceed now?", okText: "Proceed");
+                    if (confirmResult)
+                    {
+                        SessionViewModel.IsLoggingIn = true;
+                        SessionViewModel.User = new User { UserName = Username, Password = Password };
+                        await NavigationService.NavigateToAsync<SyncViewModel>();
+                        await SessionViewModel.Instance.SyncAsync(Username, Password);
+                    }
+                }
+                else
+                {
+                    await sessionViewModel.Signin(Username, Password);
+                }
+            }
+            catch (WebException we)
+            {
+                // A 401 from the server means bad credentials; any other web failure is reported
+                // as a connection problem.
+                var response = we.Response as HttpWebResponse;
+                if (response != null && response.StatusCode == HttpStatusCode.Unauthorized)
+                {
+                    Dialog.Alert("Login or password incorrect.", "Authentication", "ok");
+                    return;
+                }
+
+                ShowErrorMessage("Network or server connection problems.");
+            }
+            catch (Utilities.ApplicationException ase)
+            {
+                ShowErrorMessage(ase.Message);
+            }
+            catch (Exception e)
+            {
+                Log.Error(null, e);
+                ShowErrorMessage();
+            }
+        }
+
+        public Command SettingsCommand
+        {
+            get
+            {
+                return settingsCommand ?? (settingsCommand = new Command(async () => await ExecuteSettingsCommand(), () => !IsBusy && !sessionViewModel.IsBusy));
+            }
+        }
+
+        private async Task ExecuteSettingsCommand()
+        {
+            try
+            {
+                await NavigationService.NavigateToAsync<ServiceSettingsViewModel>();
+            }
+            catch (Exception e)
+            {
+                Log.Error(null, e);
+                ShowErrorMessage();
+            }
+        }
+
+        #endregion Commands
+
+        /// <summary>
+        /// CanExecute is not re-read on its own, so it has to be refreshed whenever IsBusy changes.
+        /// </summary>
+        protected override void OnIsBusyChanged()
+        {
+            base.OnIsBusyChanged();
+            LoginCommand.ChangeCanExecute();
+        }
+    }
+}

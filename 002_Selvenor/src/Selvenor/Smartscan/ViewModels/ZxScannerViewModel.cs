@@ -1,0 +1,90 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+
+namespace Selvenor.Smartscan.ViewModels
+{
+    internal class ZxScannerViewModel : BaseViewModel
+    {
+        private readonly SessionViewModel sessionViewModel;
+        private readonly IDataManager dataManager;
+
+        /// <summary>
+        /// The scan callback may arrive off the UI thread, so the work is marshalled to the main
+        /// thread.
+        /// </summary>
+        public ICommand TextScannedCommand => new Command<string>((scan) => Device.BeginInvokeOnMainThread(async () => await CertifyAsync(scan)));
+        public ZxScannerViewModel()
+        {
+            sessionViewModel = SessionViewModel.Instance;
+            dataManager = DependencyService.Get<IDataManager>();
+        }
+
+        private async Task CertifyAsync(string scan)
+        {
+            try
+            {
+                // Malformed JSON throws and lands in the catch. The literal "null" yields null and
+                // is handled just below.
+                var scannedText = JsonConvert.DeserializeObject<ScannedText>(scan);
+                if (scannedText == null)
+                {
+                    await Dialog.AlertAsync("Invalid scanned data.", "Error");
+                    return;
+                }
+
+                // A missing Id makes this cast throw, which shows the generic error. The same
+                // holds for DivisionId, CustomerId, ExamTypeId and PeriodicityId below.
+                var itemInCloud = dataManager.GetItem((Guid) scannedText.Id, false);
+
+                if (itemInCloud == null)
+                {
+                    await Dialog.AlertAsync("Item not found.", "Error");
+                    return;
+                }
+
+                // set division first
+                sessionViewModel.DivisionId = (int) scannedText.DivisionId;
+
+                // then customer
+                sessionViewModel.CustomerId = (int) scannedText.CustomerId;
+
+                // set then location
+                if (scannedText.LocationId != null)
+                {
+                    sessionViewModel.LocationId = (Guid) scannedText.LocationId;
+                }
+
+                // set sublocation
+                if (scannedText.SubLocationId != null)
+                {
+                    sessionViewModel.SubLocationId = (Guid) scannedText.SubLocationId;
+                }
+
+                // job
+                sessionViewModel.JobNumber = scannedText.JobNo;
+
+                // po
+                sessionViewModel.PoNumber = scannedText.PoNo;
+                // set inspection type
+                sessionViewModel.InspectionTypeId = (int) scannedText.ExamTypeId;
+
+                // Set periodicity
+                sessionViewModel.PeriodicityId = (int) scannedText.PeriodicityId;
+
+                // The whole queue is replaced by this single item before certification opens.
+                dataManager.ClearQueue(SessionViewModel.User.ID);
+                dataManager.QueueItem((Guid) scannedText.Id, SessionViewModel.User.ID, sessionViewModel.CustomerId);
+                await NavigationService.NavigateToAsync<CertifyViewModel>();
+            }
+            catch (Exception)
+            {
+                // The error is shown without logging. Session fields already set before the
+                // failure keep their new values.
+                ShowErrorMessage();
+            }
+        }
+    }
+}
