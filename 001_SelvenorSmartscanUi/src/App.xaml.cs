@@ -76,9 +76,7 @@ namespace Selvenor.Smartscan.Ui
             {
                     case Device.iOS: return iOS;
                     case Device.Android: return Android;
-                    case Device.UWP:
-                    case Device.WinRT:
-                    case Device.WinPhone: return WinPhone;
+                    case Device.UWP: return WinPhone;
                     default: return iOS;
             }
 

@@ -1,4 +1,3 @@
-using Selvenor.Smartscan.Ui.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

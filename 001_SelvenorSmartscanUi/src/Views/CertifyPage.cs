@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Selvenor.Smartscan.Ui.ViewModels;
 using Selvenor.Smartscan.Services.Models;
 
 namespace Selvenor.Smartscan.Ui.Views

@@ -1,6 +1,5 @@
 using System;
 using Selvenor.Smartscan.Services.Models;
-using Selvenor.Smartscan.Ui.ViewModels;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

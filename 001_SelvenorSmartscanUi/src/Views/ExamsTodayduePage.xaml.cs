@@ -1,7 +1,5 @@
 using System;
 using Xamarin.Forms;
-using Selvenor.Smartscan.Ui.ViewModels;
-using Selvenor.Smartscan.Ui.Models;
 
 
 namespace Selvenor.Smartscan.Ui.Views

@@ -7,6 +7,7 @@ namespace Selvenor.Smartscan.Ui.Views
 	    public MainPage()
 	    {
 	        InitializeComponent();
+	        menuPage.ListView.ItemSelected += OnItemSelected;
 	    }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace Selvenor.Smartscan.Ui.Views
     {
       var b = new Button
       {
-        Image = (FileImageSource)App.OnPlatform<string>(android: "message.png", ios: "message.png", winPhone: "Assets/message.png")
+        Image = (FileImageSource)App.OnPlatform<string>(Android: "message.png", iOS: "message.png", WinPhone: "Assets/message.png")
       };
 
       b.HorizontalOptions = LayoutOptions.CenterAndExpand;

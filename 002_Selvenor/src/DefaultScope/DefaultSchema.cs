@@ -333,7 +333,7 @@ namespace DefaultScope
     {
         private System.Guid _ID;
         private string _Name;
-        private int _Type;
+        private Selvenor.Smartscan.Models.LocationTypeEnum _Type;
         private string _AddressLine1;
         private string _AddressLine2;
         private string _City;
@@ -379,7 +379,7 @@ namespace DefaultScope
             }
         }
 
-        public int Type
+        public Selvenor.Smartscan.Models.LocationTypeEnum Type
         {
             get
             {

@@ -16,7 +16,7 @@ namespace DefaultScope
 		
 		private String _Notes;
 		
-		private Int32 _Type;
+		private Selvenor.Smartscan.Models.GroupTypeEnum _Type;
 		
 		private Nullable<Guid> _ParentID;
 		
@@ -89,7 +89,7 @@ namespace DefaultScope
 			}
 		}
 		
-		public Int32 Type
+		public Selvenor.Smartscan.Models.GroupTypeEnum Type
 		{
 			get
 			{

@@ -96,5 +96,21 @@ namespace DefaultScope
 				OnPropertyChanged("TenantID");
 			}
 		}
+
+		/// <summary>
+		/// The date one period of Duration units after the given date.
+		/// </summary>
+		public static DateTimeOffset CalculateNextExamDate(DateTimeOffset from, Int32 unit, Int32 duration)
+		{
+			switch ((Selvenor.Smartscan.Models.PeriodicityUnitEnum)unit)
+			{
+				case Selvenor.Smartscan.Models.PeriodicityUnitEnum.Day: return from.AddDays(duration);
+				case Selvenor.Smartscan.Models.PeriodicityUnitEnum.Week: return from.AddDays(7 * duration);
+				case Selvenor.Smartscan.Models.PeriodicityUnitEnum.Month: return from.AddMonths(duration);
+				case Selvenor.Smartscan.Models.PeriodicityUnitEnum.Quarter: return from.AddMonths(3 * duration);
+				case Selvenor.Smartscan.Models.PeriodicityUnitEnum.Semester: return from.AddMonths(6 * duration);
+				default: return from.AddYears(duration);
+			}
+		}
 	}
 }

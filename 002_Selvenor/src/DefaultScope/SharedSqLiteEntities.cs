@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Synchronization.ClientServices.SQLite;
 
 namespace DefaultScope
@@ -34,7 +36,7 @@ namespace DefaultScope
         private int _ExaminerID;
         private int? _ApproverID;
         private Guid _ItemID;
-        private int _Result;
+        private Selvenor.Smartscan.Models.InspectionResultEnum _Result;
         private bool _FromMobile;
         private bool _IsCurrentCert;
         private bool _IsCurrentTypedCert;
@@ -180,7 +182,7 @@ namespace DefaultScope
             set { OnPropertyChanging("ItemID"); _ItemID = value; OnPropertyChanged("ItemID"); }
         }
 
-        public int Result
+        public Selvenor.Smartscan.Models.InspectionResultEnum Result
         {
             get { return _Result; }
             set { OnPropertyChanging("Result"); _Result = value; OnPropertyChanged("Result"); }
@@ -241,6 +243,38 @@ namespace DefaultScope
         {
             get { return _TenantID; }
             set { OnPropertyChanging("TenantID"); _TenantID = value; OnPropertyChanged("TenantID"); }
+        }
+
+        [SQLite.Ignore]
+        public List<CurrentQuestionAnswer> QuestionAnswers { get; } = new List<CurrentQuestionAnswer>();
+
+        [SQLite.Ignore]
+        public IEnumerable<CurrentQuestionAnswer> DefectQuestionAnswers =>
+            QuestionAnswers.Where(x => x.Target == Selvenor.Smartscan.Models.QuestionTargetEnum.ApplyToInspectionDefect);
+
+        [SQLite.Ignore]
+        public List<Selvenor.Smartscan.Models.Document> Documents { get; } = new List<Selvenor.Smartscan.Models.Document>();
+
+        /// <summary>
+        /// Copies the exam and its answers into a history record archived now.
+        /// </summary>
+        public HistoricalInspection ToExamHist()
+        {
+            var hist = new HistoricalInspection
+            {
+                ID = ID, JobNumber = JobNumber, PONumber = PONumber, LastTestedOn = LastTestedOn, TestedOn = TestedOn,
+                ValidPeriodStartOn = ValidPeriodStartOn, ValidPeriodEndOn = ValidPeriodEndOn, NextTestOn = NextTestOn,
+                ApprovedOn = ApprovedOn, IsApproved = IsApproved, CertNumber = CertNumber, Notes = Notes, LocationID = LocationID,
+                PeriodicityID = PeriodicityID, TypeID = TypeID, StatusID = StatusID, ExaminerID = ExaminerID, ApproverID = ApproverID,
+                ItemID = ItemID, Result = Result, FromMobile = FromMobile, ArchivedOn = DateTimeOffset.UtcNow, CreatedOn = CreatedOn,
+                ModifiedOn = ModifiedOn, CreatedBy = CreatedBy, TenantID = TenantID
+            };
+            hist.QuestionAnswers.AddRange(QuestionAnswers.Select(x => new HistoricalQuestionAnswer
+            {
+                InspectionID = x.InspectionID, QuestionID = x.QuestionID, Answer = x.Answer, Notes = x.Notes,
+                Target = x.Target, DocumentID = x.DocumentID, TenantID = x.TenantID
+            }));
+            return hist;
         }
     }
 
@@ -350,7 +384,7 @@ namespace DefaultScope
         private int _QuestionID;
         private string _Answer;
         private string _Notes;
-        private int _Target;
+        private Selvenor.Smartscan.Models.QuestionTargetEnum _Target;
         private Guid? _DocumentID;
         private int _TenantID;
 
@@ -386,7 +420,7 @@ namespace DefaultScope
             set { OnPropertyChanging("Notes"); _Notes = value; OnPropertyChanged("Notes"); }
         }
 
-        public int Target
+        public Selvenor.Smartscan.Models.QuestionTargetEnum Target
         {
             get { return _Target; }
             set { OnPropertyChanging("Target"); _Target = value; OnPropertyChanged("Target"); }
@@ -415,7 +449,7 @@ namespace DefaultScope
         private int _QuestionID;
         private string _Answer;
         private string _Notes;
-        private int _Target;
+        private Selvenor.Smartscan.Models.QuestionTargetEnum _Target;
         private Guid? _DocumentID;
         private int _TenantID;
 
@@ -447,7 +481,7 @@ namespace DefaultScope
             set { OnPropertyChanging("Notes"); _Notes = value; OnPropertyChanged("Notes"); }
         }
 
-        public int Target
+        public Selvenor.Smartscan.Models.QuestionTargetEnum Target
         {
             get { return _Target; }
             set { OnPropertyChanging("Target"); _Target = value; OnPropertyChanged("Target"); }

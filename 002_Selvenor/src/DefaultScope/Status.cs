@@ -20,7 +20,7 @@ namespace DefaultScope
 		
 		private Int32 _Rank;
 		
-		private Int32 _InspectionResult;
+		private Selvenor.Smartscan.Models.InspectionResultEnum _InspectionResult;
 		
 		private Int32 _TenantID;
 		
@@ -122,7 +122,7 @@ namespace DefaultScope
 			}
 		}
 		
-		public Int32 InspectionResult
+		public Selvenor.Smartscan.Models.InspectionResultEnum InspectionResult
 		{
 			get
 			{

@@ -93,7 +93,7 @@ namespace Selvenor.Smartscan
 
         InspectionType GetInspectionType(int id);
 
-        Models.Periodicity GetPeriodicity(int id);
+        Periodicity GetPeriodicity(int id);
 
         IList<ExamQuestionDto> GetExamQuestions(int examTypeId, Guid groupId);
 

@@ -33,8 +33,8 @@ namespace Selvenor.Smartscan.Extensions
 
             var destFile = await destFolder.CreateFileAsync(destinationFilename, CreationCollisionOption.FailIfExists, cancellationToken);
             // Copies with a 100-byte buffer; both streams are disposed even if the copy fails.
-            using (var src = await source.OpenAsync(FileAccess.Read, cancellationToken))
-            using (var dest = await destFile.OpenAsync(FileAccess.ReadAndWrite, cancellationToken))
+            using (var src = await source.OpenAsync(PCLStorage.FileAccess.Read, cancellationToken))
+            using (var dest = await destFile.OpenAsync(PCLStorage.FileAccess.ReadAndWrite, cancellationToken))
                 await src.CopyToAsync(dest, 100, cancellationToken);
         }
     }

@@ -13,7 +13,6 @@ using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;
 using Selvenor.Smartscan.Models;
 using Xamarin.Forms;
-using User = Selvenor.Smartscan.Models.User;
 
 namespace Selvenor.Smartscan.Services
 {

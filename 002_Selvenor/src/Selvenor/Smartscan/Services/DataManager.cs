@@ -8,6 +8,8 @@ using Selvenor.Smartscan.ViewModels;
 
 using SQLite;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Services.DataManager))]
+
 namespace Selvenor.Smartscan.Services
 {
     /// <summary>
@@ -1819,9 +1821,9 @@ namespace Selvenor.Smartscan.Services
             return item;
         }
 
-        public Models.Group GetGroup(Guid id)
+        public Group GetGroup(Guid id)
         {
-            var item = ExecuteQuery<Models.Group>(@"SELECT * FROM [Group] WHERE ID = ?", id).FirstOrDefault();
+            var item = ExecuteQuery<Group>(@"SELECT * FROM [Group] WHERE ID = ?", id).FirstOrDefault();
             return item;
         }
 

@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using Selvenor.Smartscan.Models;
 
-namespace Selvenor.Smartscan.ViewModels
+namespace Selvenor.Smartscan.Services.Models
 {
     public class ExtFieldDto
     {

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using Selvenor.Smartscan.Models;
 
-namespace Selvenor.Smartscan.ViewModels
+namespace Selvenor.Smartscan.Services.Models
 {
     public class GroupExtFieldDto
     {

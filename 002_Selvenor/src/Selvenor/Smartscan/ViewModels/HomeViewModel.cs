@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
-using Selvenor.Smartscan.Ui.Services;
 using Selvenor.Smartscan.Ui.Views;
 using Xamarin.Forms;
 

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Selvenor.Smartscan.ViewModels;
 
-namespace Selvenor.Smartscan.ViewModels
+namespace Selvenor.Smartscan.Services.Models
 {
     public class InspectionDto
     {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Selvenor.Smartscan.Models;
 using Selvenor.Smartscan.Utilities;
-using Selvenor.Smartscan.Utilities.Extensions;
 
 namespace Selvenor.Smartscan.ViewModels
 {

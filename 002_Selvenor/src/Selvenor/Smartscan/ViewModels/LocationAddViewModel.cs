@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using Selvenor.Smartscan.Models;
-using Selvenor.Smartscan.Utilities.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

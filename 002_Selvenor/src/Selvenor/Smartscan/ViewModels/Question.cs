@@ -21,12 +21,12 @@ namespace Selvenor.Smartscan.ViewModels
         public IList<SelectOption<Guid>> AnswerOptionsCustom { get; set; }
 
         public void AddAnswerOption(AnswerItem item)
-            => AnswerOptionsCustom.Add(new SelectOption<Guid>() { OptText = item.Text, OptVal = item.Id});
+            => AnswerOptionsCustom.Add(new SelectOption<Guid>() { Text = item.Text, Value = item.Id});
 
 
         public void RemoveAnswerOption(AnswerItem item)
         {
-            var opt = AnswerOptionsCustom.FirstOrDefault(x => x.OptVal == item.Id);
+            var opt = AnswerOptionsCustom.FirstOrDefault(x => x.Value == item.Id);
 
             if (opt != null)
                 AnswerOptionsCustom.Remove(opt);
@@ -44,7 +44,7 @@ namespace Selvenor.Smartscan.ViewModels
                     {
                         if (HasAnswer())
                         {
-                            var userAnsw = AnswerSelected[0].OptText;
+                            var userAnsw = AnswerSelected[0].Text;
 
                             sb.Append(userAnsw);
                         }
@@ -63,11 +63,11 @@ namespace Selvenor.Smartscan.ViewModels
                 {
                     if (HasAnswer())
                     {
-                        var userAnsw = AnswerSelected[0].OptText;
+                        var userAnsw = AnswerSelected[0].Text;
                         sb.Append($"{userAnsw}");
                         for (int i = 1; i < AnswerSelected.Count; i++)
                         {
-                            userAnsw = AnswerSelected[i].OptText;
+                            userAnsw = AnswerSelected[i].Text;
                             sb.Append($", {userAnsw}");
                         }
                     }

@@ -8,7 +8,6 @@ using Plugin.CurrentActivity;
 using Selvenor.Smartscan.Models;
 using Selvenor.Smartscan.Services;
 using Selvenor.Smartscan.Utilities;
-using Selvenor.Smartscan.Utilities.Helpers;
 using Xamarin.Forms;
 
 namespace Selvenor.Smartscan.ViewModels

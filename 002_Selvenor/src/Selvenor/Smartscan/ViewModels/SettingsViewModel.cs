@@ -7,7 +7,6 @@ using PCLStorage;
 using Xamarin.Forms;
 
 using Selvenor.Smartscan;
-using Selvenor.Smartscan.Data.Models;
 using Selvenor.Smartscan.Services;
 
 namespace Selvenor.Smartscan.ViewModels

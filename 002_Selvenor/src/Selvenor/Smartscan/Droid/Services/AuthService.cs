@@ -5,7 +5,10 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Selvenor.Smartscan.Helpers;
 using Selvenor.Smartscan.Models;
+using Selvenor.Smartscan.Services;
 using Xamarin.Forms;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Droid.Services.AuthService))]
 
 namespace Selvenor.Smartscan.Droid.Services
 {

@@ -1,5 +1,8 @@
 using System;
 using System.Threading.Tasks;
+using Selvenor.Smartscan.Ui;
+
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Droid.Services.BarcodeService))]
 
 namespace Selvenor.Smartscan.Droid.Services
 {
@@ -29,7 +32,7 @@ namespace Selvenor.Smartscan.Droid.Services
                         completeEvent.Set();
                     };
 
-                    return await Task.Run(() =>
+                    return await Task.Factory.StartNew(() =>
                     {
                         while (true)
                         {

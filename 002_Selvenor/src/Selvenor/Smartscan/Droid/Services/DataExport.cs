@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Droid.Services.DataExport))]
+
 namespace Selvenor.Smartscan.Droid.Services
 {
     class DataExport : IDataExport

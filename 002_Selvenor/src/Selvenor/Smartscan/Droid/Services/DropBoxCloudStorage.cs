@@ -5,6 +5,8 @@ using Dropbox.Api;
 using Dropbox.Api.Files;
 using Selvenor.Smartscan.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Droid.Services.DropBoxCloudStorage))]
+
 namespace Selvenor.Smartscan.Droid.Services
 {
     class DropBoxCloudStorage : ICloudStorage

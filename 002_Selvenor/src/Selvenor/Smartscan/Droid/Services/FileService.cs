@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Droid.Services.FileService))]
+
 namespace Selvenor.Smartscan.Droid.Services
 {
     class FileService : IFileService

@@ -3,6 +3,8 @@ using Android.Content.PM;
 using Xamarin.Forms;
 using Selvenor.Smartscan.Droid.Services;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Droid.Services.PlatformInfo))]
+
 namespace Selvenor.Smartscan.Droid.Services
 {
     public class PlatformInfo : IPlatformInfo

@@ -7,6 +7,8 @@ using Android.Views;
 using Plugin.CurrentActivity;
 using Selvenor.Smartscan.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Selvenor.Smartscan.Droid.Services.SyncHandler))]
+
 namespace Selvenor.Smartscan.Droid.Services
 {
     public class SyncHandler : Selvenor.Smartscan.Services.ISyncHandler

@@ -1,4 +1,4 @@
-namespace Selvenor.Smartscan.Droid.Services
+namespace Selvenor.Smartscan
 {
     public interface IPlatformInfo
     {

@@ -1,0 +1,32 @@
+// The data layer and the view models work on the sync entities of DefaultScope (ID, Name,
+// TenantID ...). Where Models has a class of the same name, these aliases choose the entity.
+global using Assignee = DefaultScope.Assignee;
+global using Company = DefaultScope.Company;
+global using Country = DefaultScope.Country;
+global using CurrentInspection = DefaultScope.CurrentInspection;
+global using CurrentQuestionAnswer = DefaultScope.CurrentQuestionAnswer;
+global using Division = DefaultScope.Division;
+global using ExtField = DefaultScope.ExtField;
+global using ExtFieldAnswer = DefaultScope.ExtFieldAnswer;
+global using Folder = DefaultScope.Folder;
+global using FolderDocument = DefaultScope.FolderDocument;
+global using Group = DefaultScope.Group;
+global using GroupCustomField = DefaultScope.GroupCustomField;
+global using GroupCustomFieldAnswer = DefaultScope.GroupCustomFieldAnswer;
+global using GroupManufacturer = DefaultScope.GroupManufacturer;
+global using HistoricalInspection = DefaultScope.HistoricalInspection;
+global using HistoricalQuestionAnswer = DefaultScope.HistoricalQuestionAnswer;
+global using InspectionType = DefaultScope.InspectionType;
+global using Item = DefaultScope.Item;
+global using Location = DefaultScope.Location;
+global using Manufacturer = DefaultScope.Manufacturer;
+global using Periodicity = DefaultScope.Periodicity;
+global using Question = DefaultScope.Question;
+global using QuestionAllocation = DefaultScope.QuestionAllocation;
+global using QuestionHeader = DefaultScope.QuestionHeader;
+global using QuestionString = DefaultScope.QuestionString;
+global using Role = DefaultScope.Role;
+global using Status = DefaultScope.Status;
+global using User = DefaultScope.User;
+global using UserDivision = DefaultScope.UserDivision;
+global using UserRole = DefaultScope.UserRole;
