@@ -204,7 +204,8 @@ namespace Selvenor.Smartscan.Device
                     break;
                 }
 
-                if (!screen.Busy || System.Environment.TickCount64 >= deadline)
+                // Work shown in progress is waited for, unless it waits for the user.
+                if (!screen.Busy || dialogs.AnyOpen || System.Environment.TickCount64 >= deadline)
                 {
                     break;
                 }

@@ -667,6 +667,14 @@ namespace Selvenor.Smartscan.Device
                 return "Nothing to go back to.";
             }
 
+            // An open side menu closes first, as the drawer takes the back button.
+            var flyout = ShownChain(app).OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
+            if (flyout != null)
+            {
+                ((IElementController)flyout).SetValueFromRenderer(FlyoutPage.IsPresentedProperty, false);
+                return null;
+            }
+
             var modal = app.MainPage.Navigation.ModalStack;
             if (modal.Count > 0)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Selvenor.Smartscan.Device;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Selvenor.Smartscan.Tests
@@ -15,7 +16,10 @@ namespace Selvenor.Smartscan.Tests
         {
             Phone = new Phone(Path.Combine(Path.GetTempPath(), "smartscan-tests-" + Guid.NewGuid().ToString("N")));
             StartScreen = Phone.Start();
+            StartContext = Phone.OnMain(() => ((NavigationPage)Application.Current.MainPage).RootPage.BindingContext);
         }
+
+        public object StartContext { get; }
 
         public Phone Phone { get; }
 

@@ -22,8 +22,7 @@ namespace Selvenor.Smartscan.Tests
         {
             Assert.Contains("Sign in", app.StartScreen);
             Assert.Contains("Entry \"Username\"", app.StartScreen);
-            var context = app.Phone.OnMain(() => ((NavigationPage)Application.Current.MainPage).RootPage.BindingContext);
-            Assert.IsType<LoginViewModel>(context);
+            Assert.IsType<LoginViewModel>(app.StartContext);
         }
 
         [Fact]

@@ -93,7 +93,16 @@ namespace Selvenor.Smartscan.ViewModels
                         SessionViewModel.IsLoggingIn = true;
                         SessionViewModel.User = new User { UserName = Username, Password = Password };
                         await NavigationService.NavigateToAsync<SyncViewModel>();
-                        await SessionViewModel.Instance.SyncAsync(Username, Password);
+                        try
+                        {
+                            await SessionViewModel.Instance.SyncAsync(Username, Password);
+                        }
+                        catch
+                        {
+                            // The sync did not start, so the sync page is closed again.
+                            await NavigationService.RemoveLastFromBackStackAsync();
+                            throw;
+                        }
                     }
                 }
                 else

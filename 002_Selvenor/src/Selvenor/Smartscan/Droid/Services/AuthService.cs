@@ -73,6 +73,10 @@ namespace Selvenor.Smartscan.Droid.Services
                 {
                     Settings.AuthToken = Helpers.Crypto.Encrypt($"{username.ToLower()}|{mac.ToString().ToLower()}|{appVersion}", SiteDefs.Secret);
                 }
+                else
+                {
+                    result = null;
+                }
             }
 
             return result;

@@ -43,7 +43,7 @@ namespace Selvenor.Smartscan.Droid.Services
                     if (cts.IsCancellationRequested)
                     {
                         var message = new System.OperationCanceledException("Sync operation canceled");
-                        MessagingCenter.Send(syncService, "SyncError", message);
+                        MessagingCenter.Send((Selvenor.Smartscan.Services.SyncService)syncService, "SyncError", (Exception)message);
                     }
                 }
 
