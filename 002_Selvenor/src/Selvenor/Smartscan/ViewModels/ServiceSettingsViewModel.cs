@@ -201,12 +201,12 @@ namespace Selvenor.Smartscan.ViewModels
                 var fileParts = "log.txt".Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);   // remove .txt
                 // For tenant acronym ABC at 09:05:07 UTC on 3 March 2024 this gives
                 // "log_ABC_20240303_090507.txt".
-                var fileName = String.Format(@"{0}_{1}_{2}.{3}", fileParts[0], SessionViewModel.Tenant.Acronym, time, fileParts[1]);
+                var fileName = String.Format(@"{0}_{1}_{2}.{3}", fileParts[0], SessionViewModel.Tenant?.Acronym, time, fileParts[1]);
 
                 var cloudStorage = DependencyService.Get<ICloudStorage>();
                 // Upload reports failure by returning an exception instead of throwing it; it is
                 // rethrown so that one catch handles logging and the error message.
-                var ex = await cloudStorage.Upload("/", "log.txt", null, fileName); // Dropbox
+                var ex = await cloudStorage.Upload(System.IO.Path.Combine(localStorage.Path, "log.txt"), "log.txt", null, fileName); // Dropbox
                 if (ex != null)
                 {
                     throw ex;

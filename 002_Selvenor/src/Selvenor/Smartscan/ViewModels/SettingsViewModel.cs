@@ -158,7 +158,7 @@ namespace Selvenor.Smartscan.ViewModels
                 var cloudStorage = DependencyService.Get<ICloudStorage>();
                 // Returns an exception on failure instead of throwing, so it is rethrown to reach
                 // the catch.
-                var ex = await cloudStorage.Upload("/", "log.txt", null, fileName); // Dropbox
+                var ex = await cloudStorage.Upload(System.IO.Path.Combine(localStorage.Path, "log.txt"), "log.txt", null, fileName); // Dropbox
                 if (ex != null)
                 {
                     throw ex;
