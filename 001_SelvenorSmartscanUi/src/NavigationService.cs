@@ -45,13 +45,7 @@ namespace Selvenor.Smartscan
             return navigation.NavigationStack.Count > 1 ? navigation.PopAsync() : Task.CompletedTask;
         }
 
-        public Task RemoveBackStackAsync()
-        {
-            var navigation = CurrentNavigation;
-            foreach (var page in navigation.NavigationStack.Take(navigation.NavigationStack.Count - 1).ToList())
-                navigation.RemovePage(page);
-            return Task.CompletedTask;
-        }
+        public Task RemoveBackStackAsync() => CurrentNavigation.PopToRootAsync();
 
         private static INavigation CurrentNavigation
         {

@@ -135,7 +135,7 @@ namespace Selvenor.Smartscan.Services
                     {
                         var request = CreateRequest("Api/Documents/Upload?fileName=" + Uri.EscapeDataString(Path.GetFileName(doc.Path)),
                             "POST", userName, password);
-                        var bytes = File.ReadAllBytes(doc.Path);
+                        var bytes = File.ReadAllBytes(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), doc.Path));
                         using (var body = await request.GetRequestStreamAsync().ConfigureAwait(false))
                         {
                             await body.WriteAsync(bytes, 0, bytes.Length).ConfigureAwait(false);

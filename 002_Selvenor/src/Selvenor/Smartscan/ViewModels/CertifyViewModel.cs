@@ -349,6 +349,8 @@ namespace Selvenor.Smartscan.ViewModels
 
         protected override void Validate()
         {
+            Errors.Clear();
+
             this.ValidateProperty(() => SelectedItem == null, "Item required.");
             this.ValidateProperty(() => LocationId.Equals(Guid.Empty), "Location required.");
             this.ValidateProperty(() => sessionViewModel.PeriodicityId == 0, "Periodicity required.");
