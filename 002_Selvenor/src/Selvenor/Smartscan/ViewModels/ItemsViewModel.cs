@@ -20,7 +20,7 @@ namespace Selvenor.Smartscan.ViewModels
     public static readonly string IsRefreshingLookupPropertyName = "IsRefreshingLookup";
     public static readonly string LookupItemsListPropertyName = "LookupItemsList";
     public static readonly string ShouldApplyLocationFiltersPropertyName = "ShouldApplyLocationFilters";
-    public static readonly string SubGroupIdPropertyName = "SubGroup";
+    public static readonly string SubGroupIdPropertyName = "SubGroupId";
     public static readonly string SubGroupsListPropertyName = "SubGroupsList";
     public static readonly string CanLoadMoreSearchPropertyName = "CanLoadMoreSearch";
 

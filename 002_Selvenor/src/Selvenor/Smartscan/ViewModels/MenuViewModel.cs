@@ -46,7 +46,13 @@ namespace Selvenor.Smartscan.ViewModels
                 new MenuPageItem
                     {Title = "Settings", IconSource = Device.RuntimePlatform == Device.Android ? "settings.png" : Device.RuntimePlatform == Device.iOS ? "settings.png" : "Assets/settings.png", TargetType = typeof(SettingsViewModel)},
                 new MenuPageItem
-                    {Title = "About", IconSource = Device.RuntimePlatform == Device.Android ? "info.png" : Device.RuntimePlatform == Device.iOS ? "info.png" : "Assets/info.png", TargetType = typeof(AboutViewModel)}
+                    {Title = "About", IconSource = Device.RuntimePlatform == Device.Android ? "info.png" : Device.RuntimePlatform == Device.iOS ? "info.png" : "Assets/info.png", TargetType = typeof(AboutViewModel)},
+                new MenuPageItem
+                    {Title = "Home", IconSource = Device.RuntimePlatform == Device.Android ? "home.png" : Device.RuntimePlatform == Device.iOS ? "home.png" : "Assets/home.png", TargetType = typeof(HomeViewModel)},
+                new MenuPageItem
+                    {Title = "Exams due", IconSource = Device.RuntimePlatform == Device.Android ? "exams.png" : Device.RuntimePlatform == Device.iOS ? "exams.png" : "Assets/exams.png", TargetType = typeof(ExamsDueViewModel)},
+                new MenuPageItem
+                    {Title = "Awaiting sync", IconSource = Device.RuntimePlatform == Device.Android ? "sync.png" : Device.RuntimePlatform == Device.iOS ? "sync.png" : "Assets/sync.png", TargetType = typeof(AwaitingSyncViewModel)}
             };
         }
 
@@ -80,6 +86,18 @@ namespace Selvenor.Smartscan.ViewModels
                 if (selectedItem.TargetType == typeof(RbScannerViewModel))
                 {
                     await NavigationService.NavigateToAsync<RbScannerViewModel>();
+                }
+                else if (selectedItem.TargetType == typeof(HomeViewModel))
+                {
+                    await NavigationService.NavigateToAsync<HomeViewModel>();
+                }
+                else if (selectedItem.TargetType == typeof(ExamsDueViewModel))
+                {
+                    await NavigationService.NavigateToAsync<ExamsDueViewModel>();
+                }
+                else if (selectedItem.TargetType == typeof(AwaitingSyncViewModel))
+                {
+                    await NavigationService.NavigateToAsync<AwaitingSyncViewModel>();
                 }
                 else if (selectedItem.TargetType == typeof(AwaitingSyncExamsViewModel))
                 {
