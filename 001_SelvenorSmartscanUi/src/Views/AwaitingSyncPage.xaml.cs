@@ -28,6 +28,10 @@ namespace Selvenor.Smartscan.Ui.Views
                 // Subscribers listen for this exact message name with AwaitingSyncPage as sender.
                 MessagingCenter.Send(this, "ExamsTabPageSelected");
             }
+            else if (CurrentPage == ItemsTabPage)
+            {
+                MessagingCenter.Send(this, "ItemsTabPageSelected");
+            }
         }
     }
 }

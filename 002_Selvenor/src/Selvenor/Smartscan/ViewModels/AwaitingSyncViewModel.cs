@@ -59,15 +59,6 @@ namespace Selvenor.Smartscan.ViewModels
             CurrentPage = "Exams";
         }
 
-        /// <summary>
-        /// Loads the inspections again, at the offset the constructor left, which is the second
-        /// page.
-        /// </summary>
-        public override Task InitializeAsync(params object[] navigationData)
-        {
-            return ExecuteExamRefreshCommand();
-        }
-
         private int ItemsPageOffset { get; set; }
         private int ExamsPageOffset { get; set; }
         

@@ -26,7 +26,7 @@ namespace Selvenor.Smartscan.ViewModels
         public static string SubLocationPropertyName = "SubLocation";
         public static string SubLocationsListPropertyName = "SubLocationsList";
         public static string JobNumberPropertyName = "JobNumber";
-        public static string PoNumberPropertyName = "poNumber";
+        public static string PoNumberPropertyName = "PoNumber";
         public static string AssigneePropertyName = "Assignee";
         public static string AssigneesListPropertyName = "AssigneesList";
         public static string CanExitPropertyName = "CanExit";
@@ -329,7 +329,7 @@ namespace Selvenor.Smartscan.ViewModels
             SubLocationsList.Replace(dataManager.GetSubLocationsList(
                 sessionViewModel.LocationId,
                 Customer.Value));
-            SubLocation = SubLocationsList.First();
+            SubLocation = SubLocationsList.FirstOrDefault();
         }
 
         public Command AddSubLocationCommand
