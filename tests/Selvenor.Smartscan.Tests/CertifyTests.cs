@@ -27,36 +27,10 @@ namespace Selvenor.Smartscan.Tests
             this.app = app;
             this.server = server;
             screen = new Screen(app.Phone);
-            SignInOnMainPage();
+            screen.SignedIn(server);
         }
 
         private SQLiteConnection Database() => new SQLiteConnection(Path.Combine(app.Personal, "scdb.sqlite"), false);
-
-        /// <summary>
-        /// Brings the app to the main page signed in, against this class's server (same seed as any other).
-        /// </summary>
-        private void SignInOnMainPage()
-        {
-            var sync = DependencyService.Get<ISyncService>();
-            sync.Config(new Uri(server.Url));
-            if (app.Phone.OnMain(() => Application.Current.MainPage is MainPage))
-            {
-                app.Phone.OnMain(() => ((MainPage)Application.Current.MainPage).Detail.Navigation.PopToRootAsync());
-                screen.Run("");
-                return;
-            }
-            var initial = !sync.HasInitialized;
-            screen.Act("type", "Username", "alice");
-            screen.Act("type", "Password", "alice123");
-            screen.Act("tap", "Log in");
-            if (initial)
-            {
-                screen.Run("ok");
-                screen.WaitFor("Sync completed");
-                screen.Run("back");
-                screen.Act("tap", "Log in");
-            }
-        }
 
         private void ScanTheItem()
         {

@@ -2,6 +2,9 @@ using System;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Selvenor.Smartscan.Device;
+using Selvenor.Smartscan.Ui.Views;
+using Selvenor.Smartscan.ViewModels;
+using Xamarin.Forms;
 
 namespace Selvenor.Smartscan.Tests
 {
@@ -32,6 +35,59 @@ namespace Selvenor.Smartscan.Tests
         }
 
         public string Run(string command) => Text = phone.Run(command);
+
+        private bool OnMainPage => phone.OnMain(() => Application.Current.MainPage is MainPage);
+
+        private void HomeOfMainPage()
+        {
+            phone.OnMain(() => ((MainPage)Application.Current.MainPage).Detail.Navigation.PopToRootAsync());
+            Run("");
+        }
+
+        /// <summary>
+        /// Leaves the sign-in screen over an empty database: a database that was filled is reset
+        /// through Settings, as a user does (signed in first, which needs no server once filled).
+        /// </summary>
+        public void SignedOutWithAnEmptyDatabase()
+        {
+            if (!DependencyService.Get<ISyncService>().HasInitialized)
+                return;
+            if (!OnMainPage)
+                LogIn();
+            HomeOfMainPage();
+            Run("menu");
+            Act("row", "List", "3");
+            Act("tap", "Reset database");
+            Run("ok");
+        }
+
+        /// <summary>
+        /// Brings alice to the main page on a database that the server filled: the first time for
+        /// a server, through a reset and the initial sync; after that, back to the main page.
+        /// </summary>
+        public void SignedIn(ServerFixture server)
+        {
+            var sync = DependencyService.Get<ISyncService>();
+            if (OnMainPage && sync.ServiceUri == new Uri(server.Url + "/DefaultScope/"))
+            {
+                HomeOfMainPage();
+                return;
+            }
+            SignedOutWithAnEmptyDatabase();
+            sync.Config(new Uri(server.Url));
+            LogIn();
+            Run("ok");
+            WaitFor("Sync completed");
+            Run("back");
+            Act("tap", "Log in");
+        }
+
+        private void LogIn()
+        {
+            Act("type", "Username", "alice");
+            Act("type", "Password", "alice123");
+            Act("tap", "Log in");
+        }
 
         /// <summary>
         /// Looks again until the screen holds the text (at most 30 s).
