@@ -34,6 +34,17 @@ namespace Selvenor.Smartscan.Tests
             return Run($"{verb} {match.Groups[1].Value} {rest}".Trim());
         }
 
+        /// <summary>
+        /// Runs "verb N rest" on the numbered element on the line under a caption.
+        /// </summary>
+        public string ActUnder(string verb, string caption, string rest = "")
+        {
+            var match = Regex.Match(Text, Regex.Escape(caption) + @"\n\[(\d+)\]");
+            if (!match.Success)
+                throw new InvalidOperationException($"Nothing under \"{caption}\" on the screen:\n{Text}");
+            return Run($"{verb} {match.Groups[1].Value} {rest}".Trim());
+        }
+
         public string Run(string command) => Text = phone.Run(command);
 
         private bool OnMainPage => phone.OnMain(() => Application.Current.MainPage is MainPage);
@@ -46,12 +57,14 @@ namespace Selvenor.Smartscan.Tests
 
         /// <summary>
         /// Leaves the sign-in screen over an empty database: a database that was filled is reset
-        /// through Settings, as a user does (signed in first, which needs no server once filled).
+        /// through Settings, as a user does (signed in first).
         /// </summary>
-        public void SignedOutWithAnEmptyDatabase()
+        public void SignedOutWithAnEmptyDatabase(ServerFixture server)
         {
-            if (!DependencyService.Get<ISyncService>().HasInitialized)
+            var sync = DependencyService.Get<ISyncService>();
+            if (!sync.HasInitialized)
                 return;
+            sync.Config(new Uri(server.Url));
             if (!OnMainPage)
                 LogIn();
             HomeOfMainPage();
@@ -73,7 +86,7 @@ namespace Selvenor.Smartscan.Tests
                 HomeOfMainPage();
                 return;
             }
-            SignedOutWithAnEmptyDatabase();
+            SignedOutWithAnEmptyDatabase(server);
             sync.Config(new Uri(server.Url));
             LogIn();
             Run("ok");

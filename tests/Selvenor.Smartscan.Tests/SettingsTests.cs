@@ -131,7 +131,7 @@ namespace Selvenor.Smartscan.Tests
         [Fact]
         public void Step6_ServiceSettingsExportsTheLogBeforeSignIn()
         {
-            screen.SignedOutWithAnEmptyDatabase();
+            screen.SignedOutWithAnEmptyDatabase(server);
             foreach (var file in Directory.GetFiles(Dropbox, "log_*.txt", SearchOption.AllDirectories))
                 File.Delete(file);
             screen.Act("tap", "Sync service");

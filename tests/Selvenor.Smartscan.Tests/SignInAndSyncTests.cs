@@ -28,7 +28,7 @@ namespace Selvenor.Smartscan.Tests
         [Fact]
         public void Step1_ServiceSettingsTakesTheServerAddress()
         {
-            screen.SignedOutWithAnEmptyDatabase();
+            screen.SignedOutWithAnEmptyDatabase(server);
             screen.Act("tap", "Sync service");
             screen.Act("type", "Entry", server.Url);
             screen.Act("tap", "Set");

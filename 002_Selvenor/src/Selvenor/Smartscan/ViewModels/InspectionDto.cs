@@ -24,7 +24,8 @@ namespace Selvenor.Smartscan.ViewModels
 
         public DateTimeOffset ValidPeriodStartOn { get; set; }
 
-        public DateTimeOffset ValidPeriodEndOn { get; set; }
+        /// <summary>Stored as text (see DataManager.InsertExam), which reads back as DateTime.</summary>
+        public DateTime ValidPeriodEndOn { get; set; }
 
         public DateTimeOffset NextTestOn { get; set; }
 

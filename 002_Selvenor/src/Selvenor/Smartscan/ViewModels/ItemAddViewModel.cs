@@ -95,6 +95,15 @@ namespace Selvenor.Smartscan.ViewModels
             Init();
         }
 
+        /// <summary>
+        /// Takes the serial number that a search found no item for (ItemsViewModel's add).
+        /// </summary>
+        public override Task InitializeAsync(params object[] navigationData)
+        {
+            SerialNo = navigationData.FirstOrDefault() as string;
+            return base.InitializeAsync(navigationData);
+        }
+
         private void Init()
         {
             divisionId = sessionViewModel.DivisionId;
