@@ -76,6 +76,36 @@ namespace Selvenor.Smartscan.Tests
         }
 
         [Fact]
+        public void Step2_ItemsLookupNarrowsByGroupSubGroupDescriptionAndLocation()
+        {
+            OpenItems();
+            screen.Act("tab", "Lookup");
+            screen.Act("pick", "(Lifting Accessories", "Lifting Equipment");
+            screen.Act("pick", "(Chain Slings", "Chain Slings");
+            Assert.Contains("List count: 2", screen.Text);
+            screen.Act("toggle", "Switch");
+            Assert.Matches("List count: 1\n[^\n]*\n  0: CS-1001 ", screen.Text);    // the session's sub-location
+            screen.Act("toggle", "Switch");
+            screen.Act("pick", "(2-Leg", "2-Leg Chain Sling 7t");
+            Assert.Matches("List count: 1\n[^\n]*\n  0: CS-1001 ", screen.Text);
+        }
+
+        [Fact]
+        public void Step2_ItemsSearchShowsFifteenRowsAndLoadsTheNextPageOnRequest()
+        {
+            using (var db = Database())
+                for (var i = 1; i <= 16; i++)
+                    db.Execute("INSERT INTO Item (ID, SerialID, IsActive, IsFixed, GroupID, LocationID, CustomerID, DivisionID, FromMobile, CreatedOn, ModifiedOn, TenantID) "
+                        + "SELECT ?, ?, 1, 0, GroupID, LocationID, CustomerID, DivisionID, 1, CreatedOn, ModifiedOn, TenantID FROM Item WHERE ID = ?",
+                        $"aaaaaaaa-0000-4000-a000-{i:D12}", $"PG-{i:D2}", Item);
+            OpenItems();
+
+            Assert.Matches(@"14: PG-15 [^\n]*\n\[\d+\] Label ""Load more...""$", Search("PG-!"));
+            screen.Act("tap", "Load more...");
+            Assert.Matches("15: PG-16 [^\n]*$", screen.Text);
+        }
+
+        [Fact]
         public void Step3_AnUnknownSerialIsOfferedForAddingAndTheSavedItemIsFound()
         {
             OpenItems();
