@@ -33,9 +33,9 @@ namespace Selvenor.Smartscan.Ui.Views
 		}
 
 		/// <summary>
-		/// Raised by the hidden StackLayout bound to ExamQuestions, so the questions are laid out
-		/// whenever that property's value changes. It reads the page's BindingContext, not the
-		/// sender's.
+		/// Raised by the hidden StackLayouts bound to ExamQuestions and DefectQuestions, so the
+		/// questions are laid out whenever either property's value changes. It reads the page's
+		/// BindingContext, not the sender's.
 		/// </summary>
 		void OnExamQuestionsBindingContextChanged(object sender, EventArgs e)
 		{

@@ -8,6 +8,9 @@ namespace Selvenor.Smartscan.Ui.Views
 	    {
 	        InitializeComponent();
 	        menuPage.ListView.ItemSelected += OnItemSelected;
+	        // The certify screens swap the menu for their queue list; leaving them puts it back.
+	        detailNavigation.Popped += (s, e) => { if (e.Page is CertifyPage) Master = menuPage; };
+	        detailNavigation.PoppedToRoot += (s, e) => Master = menuPage;
 	    }
 
         /// <summary>
