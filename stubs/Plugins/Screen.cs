@@ -1,5 +1,6 @@
 // Part of the Plugins stand-in (not a package of its own): finds the page the device shows and
-// runs a Forms page dialog on it, on the Forms main thread. Used by Acr.UserDialogs and Plugin.Media.
+// runs a Forms page dialog on it, on the Forms main thread. Used by Acr.UserDialogs and Plugin.Media;
+// the ZXing.Net.Mobile.Forms stand-in compiles it too, for its scanner page.
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -104,37 +104,9 @@ namespace ZXing.Net.Mobile.Forms
         }
 
         /// <summary>
-        /// Whether this is the page shown: the top modal page or else MainPage, down through
-        /// navigation, flyout detail and tabs. With no application, any attached page is.
+        /// Whether this is the page shown (Plugins.Screen.CurrentPage). With no application, any
+        /// attached page is.
         /// </summary>
-        bool IsInFront()
-        {
-            var page = Application.Current?.MainPage;
-            if (page == null)
-            {
-                return true;
-            }
-            var modals = page.Navigation.ModalStack;
-            if (modals.Count > 0)
-            {
-                page = modals[modals.Count - 1];
-            }
-            while (page != this)
-            {
-                Page inner = page switch
-                {
-                    NavigationPage navigation => navigation.CurrentPage,
-                    FlyoutPage flyout => flyout.Detail,
-                    MultiPage<Page> tabs => tabs.CurrentPage,
-                    _ => null
-                };
-                if (inner == null || inner == page)
-                {
-                    return false;
-                }
-                page = inner;
-            }
-            return true;
-        }
+        bool IsInFront() => Application.Current?.MainPage == null || Plugins.Screen.CurrentPage() == this;
     }
 }

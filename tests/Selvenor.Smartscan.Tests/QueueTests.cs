@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text.RegularExpressions;
 using SQLite;
 using Xunit;
 
@@ -48,15 +47,6 @@ namespace Selvenor.Smartscan.Tests
             screen.Act("tap", "Tap area");
         }
 
-        /// <summary>
-        /// Acts on the element numbered on the line under the question.
-        /// </summary>
-        private void Answer(string question, string verb, string text)
-        {
-            var number = Regex.Match(screen.Text, Regex.Escape(question) + @"\n\[(\d+)\]").Groups[1].Value;
-            screen.Run($"{verb} {number} {text}");
-        }
-
         [Fact]
         public void Step1_TwoQueuedItemsAreCertifiedOneAfterTheOtherAndTheMenuComesBack()
         {
@@ -65,16 +55,16 @@ namespace Selvenor.Smartscan.Tests
             screen.Act("tap", "Toolbar \"Next\"");
 
             Assert.Contains("CS-1001", screen.Text);
-            Answer("Safe working load (t)", "type", "5");
-            Answer("Condition of links", "pick", "Fail");
+            screen.ActUnder("type", "Safe working load (t)", "5");
+            screen.ActUnder("pick", "Condition of links", "Fail");
             screen.Act("toggle", "Switch: off");                                  // Any defect?
-            Answer("Defect description", "type", "Cracked link");
-            Answer("Action required", "pick", "Replace");
-            Answer("Status", "pick", "Fail");
+            screen.ActUnder("type", "Defect description", "Cracked link");
+            screen.ActUnder("pick", "Action required", "Replace");
+            screen.ActUnder("pick", "Status", "Fail");
             screen.Act("tap", "Toolbar \"Save\"");
 
             Assert.Contains("CS-1002", screen.Text);
-            Answer("Action required", "pick", "Repair");
+            screen.ActUnder("pick", "Action required", "Repair");
             screen.Act("tap", "Toolbar \"Save\"");
 
             Assert.Contains("scan_large.png", screen.Text);
