@@ -44,6 +44,7 @@ namespace Selvenor.Smartscan.Tests
             ScanTheItem();
 
             Assert.Contains("CS-1001", screen.Text);
+            Assert.Contains("Last exam\n[7] Date: 2025-01-15", screen.Text);
             Assert.Contains("Picker \"\": Yes (Yes | No)", screen.Text);              // YesNo
             Assert.Matches("Safe working load \\(t\\)\n\\[\\d+\\] Entry", screen.Text);  // TextBox
             Assert.Matches("Date of manufacture\n\\[\\d+\\] Date", screen.Text);       // DatePicker
@@ -55,7 +56,7 @@ namespace Selvenor.Smartscan.Tests
         }
 
         [Fact]
-        public void Step2_AnsweredExamWithAPictureIsStoredWithItsAnswersAndNextDate()
+        public void Step2_AnsweredExamWithAPictureRetitledIsStoredWithItsAnswersNextDateAndThePicturesNewTitle()
         {
             File.WriteAllBytes(Path.Combine(app.Phone.DataFolder, "sling.jpg"), new byte[] { 0xff, 0xd8, 0xff });
             ScanTheItem();
@@ -69,24 +70,29 @@ namespace Selvenor.Smartscan.Tests
             screen.Act("pick", "(Certificates | Photos)", "Photos");
             screen.Act("type", "Entry \"\"", "Sling photo");
             screen.Act("tap", "Toolbar \"OK\"");
+            screen.Act("row", "List", "0");
+            screen.Act("type", "Entry \"\": Sling photo", "Sling photo, left leg");
+            screen.Act("tap", "Toolbar \"OK\"");
+            Assert.Contains("| Sling photo, left leg", screen.Text);
             screen.Act("tab", "Exam");
             screen.Act("tap", "Toolbar \"Save\"");
 
             Assert.Contains("scan_large.png", screen.Text);
             using (var db = Database())
             {
-                var exam = db.Query<CurrentInspection>("SELECT * FROM CurrentInspection WHERE ItemID = ? AND FromMobile = 1", Guid.Parse(Item)).Single();
-                Assert.Equal(Models.InspectionResultEnum.Fail, (Models.InspectionResultEnum)exam.Result);
+                var exam = db.Query<InspectionDto>("SELECT * FROM CurrentInspection WHERE ItemID = ? AND FromMobile = 1", Guid.Parse(Item)).Single();
+                Assert.Equal(Models.InspectionResultEnum.Fail, exam.Result);
                 Assert.Equal(exam.TestedOn.AddMonths(6).Date, exam.NextTestOn.Date);
                 Assert.Equal("5", db.ExecuteScalar<string>("SELECT Answer FROM CurrentQuestionAnswer WHERE InspectionID = ? AND QuestionID = 2", exam.ID));
                 Assert.Equal("Pass", db.ExecuteScalar<string>("SELECT Answer FROM CurrentQuestionAnswer WHERE InspectionID = ? AND QuestionID = 3", exam.ID));
-                var path = db.ExecuteScalar<string>("SELECT l.Path FROM LocalDocument l JOIN FolderDocument f ON f.DocumentID = l.DocumentID WHERE f.InspectionID = ? AND f.FolderID = 2", exam.ID);
+                var path = db.ExecuteScalar<string>("SELECT l.Path FROM LocalDocument l JOIN FolderDocument f ON f.DocumentID = l.DocumentID JOIN Document d ON d.ID = l.DocumentID "
+                    + "WHERE f.InspectionID = ? AND f.FolderID = 2 AND d.Title = 'Sling photo, left leg'", exam.ID);
                 Assert.True(File.Exists(Path.Combine(app.Personal, path)));
             }
         }
 
         [Fact]
-        public void Step3_EditItemAddsAManufacturerAndSavesAndViewItemShowsIt()
+        public void Step3_EditItemAddsAManufacturerAndSavesAndViewItemShowsItWithTheExamDates()
         {
             ScanTheItem();
             screen.Act("tap", "Edit item");
@@ -100,6 +106,7 @@ namespace Selvenor.Smartscan.Tests
             screen.Act("tap", "View item");
 
             Assert.Contains("OR-0001B\nManufacturer\nDemag", screen.Text);
+            Assert.Matches("Examined on\n01/15/2025 [^\n]*\nNext exam on\n07/15/2025 ", screen.Text);
         }
 
         [Fact]
@@ -119,7 +126,7 @@ namespace Selvenor.Smartscan.Tests
             Assert.Contains("\"Answer\":\"5\"", rows);
             Assert.Contains("Sling photo", rows);
             using (var db = Database())
-                Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "files", "1", db.ExecuteScalar<string>("SELECT FileName FROM Document WHERE Title = 'Sling photo'"))));
+                Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "files", "1", db.ExecuteScalar<string>("SELECT FileName FROM Document WHERE Title = 'Sling photo, left leg'"))));
         }
 
         [Theory]

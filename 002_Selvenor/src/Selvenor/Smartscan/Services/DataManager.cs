@@ -1410,9 +1410,10 @@ namespace Selvenor.Smartscan.Services
                                         TypeID, StatusID, ExaminerID, ApproverID, ItemID, Result, FromMobile, IsCurrentCert, IsCurrentTypedCert, IsOngoing, CreatedOn, ModifiedOn, CreatedBy, TenantID)
                                     VALUES(?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
 
-            // ValidPeriodEndOn is bound as DateTime, i.e. as text: the due queries read it with date().
-            this.ExecuteNonQuery(SQL, conn, exam.ID, exam.JobNumber, exam.PONumber, exam.LastTestedOn, exam.TestedOn,
-                exam.ValidPeriodStartOn, exam.ValidPeriodEndOn.UtcDateTime, exam.NextTestOn, exam.ApprovedOn, exam.IsApproved, exam.Notes,
+            // TestedOn, ValidPeriodEndOn and NextTestOn are bound as DateTime, i.e. as text: the due
+            // queries and the item details read them with date().
+            this.ExecuteNonQuery(SQL, conn, exam.ID, exam.JobNumber, exam.PONumber, exam.LastTestedOn, exam.TestedOn.UtcDateTime,
+                exam.ValidPeriodStartOn, exam.ValidPeriodEndOn.UtcDateTime, exam.NextTestOn.UtcDateTime, exam.ApprovedOn, exam.IsApproved, exam.Notes,
                 exam.LocationID, exam.PeriodicityID, exam.TypeID, exam.StatusID, exam.ExaminerID, exam.ApproverID, exam.ItemID,
                 exam.Result, exam.FromMobile, exam.IsCurrentCert, exam.IsCurrentTypedCert, exam.IsOngoing, exam.CreatedOn,
                 exam.ModifiedOn, exam.CreatedBy, exam.TenantID);

@@ -83,9 +83,13 @@ namespace Selvenor.Smartscan.ViewModels
                     return;
                 }
                 // The index is read before Remove so the replacement goes back in the same
-                // position. If SelectedItem is not in the list, IndexOf gives -1 and Insert(-1)
-                // throws.
+                // position. A model whose list doesn't hold SelectedItem (one made for an earlier
+                // item, still subscribed) leaves the message to the model that does.
                 var index = this.documentsList.IndexOf(this.SelectedItem);
+                if (index < 0)
+                {
+                    return;
+                }
                 this.documentsList.Remove(this.SelectedItem);
                 this.documentsList.Insert(index, doc);
             });

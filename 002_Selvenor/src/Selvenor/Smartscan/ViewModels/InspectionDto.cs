@@ -20,14 +20,16 @@ namespace Selvenor.Smartscan.ViewModels
 
         public DateTimeOffset? LastTestedOn { get; set; }
 
-        public DateTimeOffset TestedOn { get; set; }
+        /// <summary>Stored as text (see DataManager.InsertExam), which reads back as DateTime.</summary>
+        public DateTime TestedOn { get; set; }
 
         public DateTimeOffset ValidPeriodStartOn { get; set; }
 
         /// <summary>Stored as text (see DataManager.InsertExam), which reads back as DateTime.</summary>
         public DateTime ValidPeriodEndOn { get; set; }
 
-        public DateTimeOffset NextTestOn { get; set; }
+        /// <summary>Stored as text, like TestedOn.</summary>
+        public DateTime NextTestOn { get; set; }
 
         public DateTimeOffset? ApprovedOn { get; set; }
 

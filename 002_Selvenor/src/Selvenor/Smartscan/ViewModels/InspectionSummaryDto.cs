@@ -18,8 +18,9 @@ namespace Selvenor.Smartscan.ViewModels
 
         public int ItemCustomerID { get; set; }
 
-        public DateTimeOffset TestedOn { get; set; }
+        /// <summary>Stored as text (see DataManager.InsertExam), which reads back as DateTime.</summary>
+        public DateTime TestedOn { get; set; }
 
-        public DateTimeOffset NextTestOn { get; set; }
+        public DateTime NextTestOn { get; set; }
     }
 }

@@ -58,11 +58,11 @@ namespace Selvenor.Smartscan.ViewModels
         public string StatusName { get; set; }
 
         /// <summary>
-        /// Null when the item has never been inspected.
+        /// Null when the item has never been inspected. The exam dates are read as date() text.
         /// </summary>
-        public DateTimeOffset? TestedOn { get; set; }
+        public DateTime? TestedOn { get; set; }
 
-        public DateTimeOffset? NextTestOn { get; set; }
+        public DateTime? NextTestOn { get; set; }
 
         public int ExamTypeID { get; set; }
 
