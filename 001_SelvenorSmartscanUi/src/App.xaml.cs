@@ -20,7 +20,7 @@ namespace Selvenor.Smartscan.Ui
         public App()
         {
             InitializeComponent();
-            // On UWP navigation is not started here or in OnStart.
+            // On UWP navigation is started in OnStart instead.
             if (Xamarin.Forms.Device.RuntimePlatform != "UWP")
             {
                 this.InitNavigation();
@@ -47,10 +47,9 @@ namespace Selvenor.Smartscan.Ui
         {
             base.OnStart();
             MessagingCenter.Send(this, MessageOnStart);
-            if (Xamarin.Forms.Device.RuntimePlatform != "UWP")
+            if (Xamarin.Forms.Device.RuntimePlatform == "UWP")
             {
-                // Runs after the constructor already started navigation, so InitializeAsync is
-                // called twice on non-UWP platforms.
+                // The other platforms started navigation in the constructor.
                 await this.InitNavigation();
             }
         }

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace Selvenor.Smartscan.Ui.Behaviors
 {
     /// <summary>
     /// Hides sections or cells by removing them from the table and remembers each one's position so
-    /// it can be put back.
+    /// it can be put back. The position counts the hidden ones too, so they come back in their order
+    /// whatever is hidden or shown in between.
     /// </summary>
     class TableViewDecorator
     {
@@ -24,17 +26,18 @@ namespace Selvenor.Smartscan.Ui.Behaviors
             // the dictionary twice.
             if (index <= -1) return;
 
-            // The index stored is the position at the moment of hiding.
-            hiddenSections.Add(section, index);
             tableDecorated.Root.RemoveAt(index);
+            foreach (var hidden in hiddenSections.Values.OrderBy(i => i)) if (hidden <= index) index++;
+            hiddenSections.Add(section, index);
         }
         public void ShowSection(TableSection section)
         {
             // Showing a section that was never hidden does nothing.
             if (!hiddenSections.ContainsKey(section)) return;
 
-            tableDecorated.Root.Insert(hiddenSections[section], section);
+            var index = hiddenSections[section];
             hiddenSections.Remove(section);
+            tableDecorated.Root.Insert(index - hiddenSections.Values.Count(i => i < index), section);
         }
         int GetIndex(TableSection section)
         {
@@ -66,8 +69,9 @@ namespace Selvenor.Smartscan.Ui.Behaviors
             var index = GetIndex(section, cell);
             if (index <= -1) return;
 
-            hiddenCells.Add(cell, new System.Tuple<TableSection, int>(section, index));
             section.RemoveAt(index);
+            foreach (var hidden in hiddenCells.Values.Where(h => h.Item1 == section).Select(h => h.Item2).OrderBy(i => i)) if (hidden <= index) index++;
+            hiddenCells.Add(cell, new System.Tuple<TableSection, int>(section, index));
         }
 
         public void ShowCell(TableSection section, Cell cell)
@@ -75,8 +79,9 @@ namespace Selvenor.Smartscan.Ui.Behaviors
             if (!hiddenCells.ContainsKey(cell)) return;
 
             // The cell goes into the section passed here, at the position it had when hidden.
-            section.Insert(hiddenCells[cell].Item2, cell);
+            var index = hiddenCells[cell].Item2;
             hiddenCells.Remove(cell);
+            section.Insert(index - hiddenCells.Values.Count(h => h.Item1 == section && h.Item2 < index), cell);
         }
 
         public TableRoot GetRoot()

@@ -80,9 +80,8 @@ namespace Selvenor.Smartscan.Ui.Controls
             {
                 var item = this.ItemsSource[index];
                 var itemValue = valuePropertyInfo == null ? null : valuePropertyInfo.GetValue(item, null);
-                // A null item value, or every item when no ValueField is set, counts as a match,
-                // so the first such item wins.
-                if (itemValue == null || itemValue.Equals(value))
+                // Without a ValueField every item's value is null, so only a null value matches.
+                if (Equals(itemValue, value))
                 {
                     break;
                 }
@@ -116,7 +115,7 @@ namespace Selvenor.Smartscan.Ui.Controls
             {
                 var item = this.ItemsSource[index];
                 var itemValue = valuePropertyInfo == null ? null : valuePropertyInfo.GetValue(item, null);
-                if (itemValue == null || itemValue.Equals(value))
+                if (Equals(itemValue, value))
                 {
                     break;
                 }

@@ -68,7 +68,7 @@ namespace Selvenor.Smartscan.Ui.Controls
             {
                 var item = this.ItemsSource[index];
                 var itemValue = valuePropertyInfo == null ? null : valuePropertyInfo.GetValue(item, null);
-                if(itemValue == null || itemValue.Equals(value))
+                if(Equals(itemValue, value))
                 {
                     break;
                 }

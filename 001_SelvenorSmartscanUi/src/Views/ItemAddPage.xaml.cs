@@ -68,14 +68,14 @@ namespace Selvenor.Smartscan.Ui.Views
 				return;
 			}
 
+			// The section is removed before it is rebuilt, so a later layout pass does not
+			// leave a second "Specific features" section, nor an old one when both lists are empty.
+			if (fieldsSection != null && mainTable.Root.Contains(fieldsSection))
+			{
+				mainTable.Root.Remove(fieldsSection);
+			}
 			if (extFields.Count > 0 || groupExtFields.Count > 0)
 			{
-				// The section is removed before it is rebuilt, so a later layout pass does not
-				// leave a second "Specific features" section.
-				if (fieldsSection != null && mainTable.Root.Contains(fieldsSection))
-				{
-					mainTable.Root.Remove(fieldsSection);
-				}
 				fieldsSection = CreateFieldsSection();
 				// Index 2 puts the extra section after Identity and Ownership and before Notes.
 				mainTable.Root.Insert(2, fieldsSection);

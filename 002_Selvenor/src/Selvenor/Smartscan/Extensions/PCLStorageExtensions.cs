@@ -22,9 +22,9 @@ namespace Selvenor.Smartscan.Extensions
 
         public static async Task CopyToAsync(this IFile source, string destinationPath, string destinationFilename, CancellationToken cancellationToken = default(CancellationToken))
         {
-            // If no folder exists at that path, only its last segment is created under local
-            // storage, so "/x/docs" becomes LocalStorage/docs.
-            var destFolder = (await FileSystem.Current.GetFolderFromPathAsync(destinationPath, cancellationToken)) ?? await FileSystem.Current.LocalStorage.CreateFolderAsync(Path.GetFileName(destinationPath), CreationCollisionOption.OpenIfExists, cancellationToken);
+            // If no folder exists at that path, it is created with its missing parents; a relative
+            // path is taken under local storage.
+            var destFolder = (await FileSystem.Current.GetFolderFromPathAsync(destinationPath, cancellationToken)) ?? await FileSystem.Current.LocalStorage.CreateFolderAsync(destinationPath, CreationCollisionOption.OpenIfExists, cancellationToken);
 
             // A null filename keeps the source file's name.
             destinationFilename = destinationFilename ?? source.Name;

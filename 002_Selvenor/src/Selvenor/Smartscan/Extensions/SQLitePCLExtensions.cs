@@ -32,12 +32,15 @@ namespace Selvenor.Smartscan.Extensions
             {
                 if (storeDateTimeAsTicks) { return (T)Convert.ChangeType(new DateTime(statement.GetInteger(index)), type); }
                 var text = statement.GetText(index);
-                // Text is parsed with the current culture, unlike the name-based overload, which
-                // uses the invariant culture.
-                return (T)Convert.ChangeType(DateTime.Parse(text), type);
+                // Text is parsed with the invariant culture, as BindAll writes it.
+                return (T)Convert.ChangeType(DateTime.Parse(text, CultureInfo.InvariantCulture), type);
             }
-            // Read as ticks with a zero offset.
-            if (type == typeof(DateTimeOffset)) { return (T)Convert.ChangeType(new DateTimeOffset(statement.GetInteger(index), TimeSpan.Zero), type); }
+            // Read as ticks with a zero offset, or as the text that BindAll writes.
+            if (type == typeof(DateTimeOffset))
+            {
+                if (storeDateTimeAsTicks) { return (T)Convert.ChangeType(new DateTimeOffset(statement.GetInteger(index), TimeSpan.Zero), type); }
+                return (T)Convert.ChangeType(DateTimeOffset.Parse(statement.GetText(index), CultureInfo.InvariantCulture), type);
+            }
             // Any stored integer is accepted, even one with no matching enum member.
             if (type.IsEnum) { return (T)Enum.ToObject(type, statement.GetInteger(index)); }
             if (type == typeof(long)) { return (T)Convert.ChangeType(statement.GetInteger(index), type); }
@@ -81,8 +84,8 @@ namespace Selvenor.Smartscan.Extensions
                 if (!storeDateTimeAsTicks) { return (T)(object)DateTime.Parse(statement.GetText(name), CultureInfo.InvariantCulture); }
                 return (T)(object)new DateTime(statement.GetInteger(name));
             }
-            // Parsed from text, whereas the index-based overload reads ticks.
-            if (type == typeof(DateTimeOffset) || type == typeof(DateTimeOffset?)) { return (T)(object)DateTimeOffset.Parse(statement.GetText(name)); }
+            // Parsed from text, as the index-based overload does unless it reads ticks.
+            if (type == typeof(DateTimeOffset) || type == typeof(DateTimeOffset?)) { return (T)(object)DateTimeOffset.Parse(statement.GetText(name), CultureInfo.InvariantCulture); }
             // Only 1 reads as true.
             if (type == typeof(bool) || type == typeof(bool?)) { return (T)(object)Convert.ToBoolean(statement.GetInteger(name) == 1); }
             if (type == typeof(long) || type == typeof(long?)) { return (T)(object)statement.GetInteger(name); }
@@ -163,16 +166,16 @@ namespace Selvenor.Smartscan.Extensions
                     }
                     else
                     {
-                        // The text form yyyy-MM-dd HH:mm:ss drops fractional seconds and
-                        // DateTimeKind.
-                        statement.Bind(index, ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss"));
+                        // The text form yyyy-MM-dd HH:mm:ss, in the invariant culture, drops
+                        // fractional seconds and DateTimeKind.
+                        statement.Bind(index, ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                     }
                 }
                 else if (value is DateTimeOffset)
                 {
                     // The offset is not written; ticks and text hold only the clock time.
                     if (storeDateTimeAsTicks) { statement.Bind(index, ((DateTimeOffset)value).Ticks); }
-                    else { statement.Bind(index, ((DateTimeOffset)value).ToString("yyyy-MM-dd HH:mm:ss")); }
+                    else { statement.Bind(index, ((DateTimeOffset)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)); }
                 }
                 else if (value.GetType().IsEnum)
                 {

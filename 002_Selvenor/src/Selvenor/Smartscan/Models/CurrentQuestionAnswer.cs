@@ -10,11 +10,11 @@ namespace Selvenor.Smartscan.Models
     public class CurrentQuestionAnswer : BaseModel
     {
         
-        [PrimaryKey]
+        [Indexed(Name = "PK_CurrentQuestionAnswer", Order = 1, Unique = true)]
         public Guid InspectionID { get; set; }
 
 
-        [PrimaryKey]
+        [Indexed(Name = "PK_CurrentQuestionAnswer", Order = 2, Unique = true)]
         public int QuestionID { get; set; }
 
         [MaxLength(8000), Collation("nocase")]

@@ -9,10 +9,10 @@ namespace Selvenor.Smartscan.Models
     /// </summary>
     public class HistoricalQuestionAnswer : BaseModel
     {
-        [PrimaryKey]
+        [Indexed(Name = "PK_HistoricalQuestionAnswer", Order = 1, Unique = true)]
         public Guid InspectionID { get; set; }
 
-        [PrimaryKey]
+        [Indexed(Name = "PK_HistoricalQuestionAnswer", Order = 2, Unique = true)]
         public int QuestionID { get; set; }
 
         [MaxLength(8000), Collation("nocase")]

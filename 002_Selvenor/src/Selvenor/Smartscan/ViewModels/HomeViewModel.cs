@@ -50,6 +50,7 @@ namespace Selvenor.Smartscan.ViewModels
         private bool canExit;
         private Command logoutCommand;
         private readonly SessionViewModel sessionViewModel;
+        private static HomeViewModel current;
 
         public HomeViewModel()
         {
@@ -98,9 +99,11 @@ namespace Selvenor.Smartscan.ViewModels
             sessionViewModel.SubLocationId = subLocation.Value;
             sessionViewModel.AssigneeId = assignee.Value;
 
-            // Removing the handler before adding it keeps exactly one subscription on the shared
-            // session, so a busy change updates IsBusy once.
-            sessionViewModel.IsBusyChanged -= OnMainViewModelIsBusyChanged;
+            // Removing the handler of the home screen made before this one keeps exactly one
+            // subscription on the shared session, and lets the old one be freed.
+            if (current != null)
+                sessionViewModel.IsBusyChanged -= current.OnMainViewModelIsBusyChanged;
+            current = this;
             sessionViewModel.IsBusyChanged += OnMainViewModelIsBusyChanged;
         }
 

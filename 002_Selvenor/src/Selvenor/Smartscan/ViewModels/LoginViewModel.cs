@@ -26,6 +26,7 @@ namespace Selvenor.Smartscan.ViewModels
         private string password;
         private string username;
         private readonly SessionViewModel sessionViewModel;
+        private static LoginViewModel current;
 
         public LoginViewModel()
         {
@@ -33,9 +34,11 @@ namespace Selvenor.Smartscan.ViewModels
             dataManager = DependencyService.Get<IDataManager>();
 
             IsBusy = sessionViewModel.IsBusy;
-            // Detaching before attaching keeps one handler on the shared session even if this view
-            // model is created again.
-            sessionViewModel.IsBusyChanged -= OnMainViewModelIsBusyChanged;
+            // Detaching the sign-in screen made before this one keeps one handler on the shared
+            // session when this view model is created again, and lets the old one be freed.
+            if (current != null)
+                sessionViewModel.IsBusyChanged -= current.OnMainViewModelIsBusyChanged;
+            current = this;
             sessionViewModel.IsBusyChanged += OnMainViewModelIsBusyChanged;
 
             // Unsubscribing first keeps at most one subscription for this instance; when the first
@@ -164,6 +167,7 @@ namespace Selvenor.Smartscan.ViewModels
         {
             base.OnIsBusyChanged();
             LoginCommand.ChangeCanExecute();
+            SettingsCommand.ChangeCanExecute();
         }
     }
 }
