@@ -38,6 +38,15 @@ namespace Selvenor.Smartscan.Tests
             screen.Run("scan " + Code);
         }
 
+        private void Attach(string toolbar, string file, string title)
+        {
+            screen.Act("tap", toolbar);
+            screen.Run("answer " + Path.Combine(app.Phone.DataFolder, file));
+            screen.Act("pick", "(Certificates | Photos)", "Photos");
+            screen.Act("type", "Entry \"\"", title);
+            screen.Act("tap", "Toolbar \"OK\"");
+        }
+
         [Fact]
         public void Step1_ScanOpensTheItemsExamWithItsAnswerWidgetsAndAnEmptyRequiredAnswerIsRefused()
         {
@@ -59,17 +68,19 @@ namespace Selvenor.Smartscan.Tests
         public void Step2_AnsweredExamWithAPictureRetitledIsStoredWithItsAnswersNextDateAndThePicturesNewTitle()
         {
             File.WriteAllBytes(Path.Combine(app.Phone.DataFolder, "sling.jpg"), new byte[] { 0xff, 0xd8, 0xff });
+            File.WriteAllText(Path.Combine(app.Phone.DataFolder, "lift.mp4"), "video");
+            foreach (var leg in new[] { "left", "right" })
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(app.Phone.DataFolder, leg)).FullName, "hook.jpg"), leg);
             ScanTheItem();
             screen.Act("pick", "(none) (Pass | Caution | Fail)", "Pass");  // Condition of links
             screen.Act("pick", "(none) (Pass | Caution | Fail)", "Pass");  // Status
             screen.Act("type", "Entry \"\": ", "5");
             screen.Act("tap", "Button \"Fail\"");
             screen.Act("tab", "Attachments");
-            screen.Act("tap", "Take picture");
-            screen.Run("answer " + Path.Combine(app.Phone.DataFolder, "sling.jpg"));
-            screen.Act("pick", "(Certificates | Photos)", "Photos");
-            screen.Act("type", "Entry \"\"", "Sling photo");
-            screen.Act("tap", "Toolbar \"OK\"");
+            Attach("Take picture", "sling.jpg", "Sling photo");
+            Attach("Record video", "lift.mp4", "Lift video");
+            Attach("Pick picture", Path.Combine("left", "hook.jpg"), "Left hook");
+            Attach("Pick picture", Path.Combine("right", "hook.jpg"), "Right hook");
             screen.Act("row", "List", "0");
             screen.Act("type", "Entry \"\": Sling photo", "Sling photo, left leg");
             screen.Act("tap", "Toolbar \"OK\"");
@@ -88,6 +99,10 @@ namespace Selvenor.Smartscan.Tests
                 var path = db.ExecuteScalar<string>("SELECT l.Path FROM LocalDocument l JOIN FolderDocument f ON f.DocumentID = l.DocumentID JOIN Document d ON d.ID = l.DocumentID "
                     + "WHERE f.InspectionID = ? AND f.FolderID = 2 AND d.Title = 'Sling photo, left leg'", exam.ID);
                 Assert.True(File.Exists(Path.Combine(app.Personal, path)));
+                Assert.Equal("video/mp4", db.ExecuteScalar<string>("SELECT ContentType FROM Document WHERE Title = 'Lift video'"));
+                const string hook = "SELECT l.Path FROM LocalDocument l JOIN Document d ON d.ID = l.DocumentID WHERE d.Title = ?";
+                Assert.Equal("left", File.ReadAllText(Path.Combine(app.Personal, db.ExecuteScalar<string>(hook, "Left hook"))));
+                Assert.Equal("right", File.ReadAllText(Path.Combine(app.Personal, db.ExecuteScalar<string>(hook, "Right hook"))));
             }
         }
 
@@ -120,7 +135,7 @@ namespace Selvenor.Smartscan.Tests
             screen.Run("menu");
             screen.Act("row", "List", "2");
             screen.Run("ok");
-            Assert.Contains("Total uploads   : 1/1", screen.WaitFor("Files sync"));
+            Assert.Contains("Total uploads   : 4/4", screen.WaitFor("Files sync"));
 
             var rows = server.Post("/DefaultScope/download", "{\"anchor\":null}", "alice", "alice123");
             Assert.Contains("\"Answer\":\"5\"", rows);

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -58,6 +59,12 @@ namespace Selvenor.Smartscan.Tests
             Assert.Equal(1, SessionViewModel.Instance.DivisionId);
             Assert.Equal(2, SessionViewModel.Instance.CustomerId);
             Assert.Equal(3, SessionViewModel.Instance.PeriodicityId);
+
+            screen.Run("back");
+            screen.Act("row", "List", "0");                                             // 12 Months
+            screen.Run("back");
+            screen.Act("tap", "Toolbar \"Next\"");
+            Assert.Equal(2, SessionViewModel.Instance.PeriodicityId);
         }
 
         [Fact]
@@ -138,14 +145,22 @@ namespace Selvenor.Smartscan.Tests
         [Fact]
         public void Step5_AwaitingSyncListsTheNewItemAndTheExamUntilTheNextSync()
         {
-            screen.Act("tap", "scan_large.png");
+            Open("5");                                                                  // the session's sub-location
+            Open("0");
             screen.Run("scan {\"Id\":\"" + Item + "\",\"SerialNo\":\"CS-1002\",\"DivisionId\":1,\"CustomerId\":2,"
                 + "\"LocationId\":\"10c00000-0000-4000-a000-000000000002\",\"JobNo\":\"JOB-8\",\"PoNo\":\"PO-8\",\"ExamTypeId\":1,\"PeriodicityId\":3}");
             screen.Act("pick", "(none) (Pass | Caution | Fail)", "Pass");
             screen.Act("pick", "(none) (Pass | Caution | Fail)", "Pass");
             screen.Act("type", "Entry \"\": ", "5");
             screen.Act("tap", "Button \"Pass\"");
+            screen.ActUnder("pick", "Location", "Hull Yard");
             screen.Act("tap", "Toolbar \"Save\"");
+            using (var db = Database())
+            {
+                var exam = db.Query<InspectionDto>("SELECT * FROM CurrentInspection WHERE ItemID = ? AND FromMobile = 1", Guid.Parse(Item)).Single();
+                Assert.Equal("Hull Yard", db.ExecuteScalar<string>("SELECT Name FROM Location WHERE ID = ?", exam.LocationID));
+                Assert.Null(exam.LastTestedOn);                                         // no exam before
+            }
 
             Open("7");
             Assert.Contains("0: CS-1002 |", screen.Text);

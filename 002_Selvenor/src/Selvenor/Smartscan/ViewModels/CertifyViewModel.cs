@@ -201,8 +201,8 @@ namespace Selvenor.Smartscan.ViewModels
             }
             set
             {
-                // Changing the location reloads SubLocationsList, but SubLocationId is left as it
-                // was, so it can still hold a sub-location of the old location.
+                // Changing the location reloads SubLocationsList and clears SubLocationId, so no
+                // sub-location of the old location is kept.
                 SetProperty(ref locationId, value, LocationIdPropertyName, OnLocationIdChanged);
             }
         }
@@ -399,11 +399,11 @@ namespace Selvenor.Smartscan.ViewModels
                 var sb = new StringBuilder();
 
                 var i = 0;
-                // The counter counts fields looked at, not answers written, so null answers still
-                // use up one of the five slots.
-                for (; i < extFieldDtos.Count && i < 5; i++)
+                // The counter counts answers written, so null answers use up none of the five
+                // slots.
+                for (var k = 0; k < extFieldDtos.Count && i < 5; k++)
                 {
-                    var extFieldDto = extFieldDtos[i];
+                    var extFieldDto = extFieldDtos[k];
                     if (extFieldDto.Answer != null)
                     {
                         if (i > 0)
@@ -412,29 +412,30 @@ namespace Selvenor.Smartscan.ViewModels
                         }
 
                         sb.AppendFormat("{0}: {1}", extFieldDto.Text, extFieldDto.Answer);
+                        i++;
                     }
                 }
 
-                // After the loop, i equals 5 only when the item has at least five fields, in which
+                // After the loop, i equals 5 only when five item answers were written, in which
                 // case group fields are skipped.
                 if (i == 5)
                 {
                     return sb.ToString();
                 }
 
-                for (var j = 0; j < groupExtFieldDtos.Count && j < 5 - i; j++)
+                for (var j = 0; j < groupExtFieldDtos.Count && i < 5; j++)
                 {
                     var groupExtFieldDto = groupExtFieldDtos[j];
                     if (groupExtFieldDto.Answer != null)
                     {
-                        // Skipping the line break only for the first field means a null first
-                        // answer leaves a leading blank line.
-                        if (j > 0 || (j == 0 && i > 0))
+                        // The line break goes before every answer but the first one written.
+                        if (i > 0)
                         {
                             sb.AppendLine();
                         }
 
                         sb.AppendFormat("{0}: {1}", groupExtFieldDto.Text, groupExtFieldDto.Answer);
+                        i++;
                     }
                 }
 
@@ -463,9 +464,8 @@ namespace Selvenor.Smartscan.ViewModels
 
             var cert = dataManager.GetCertByItemId(itemDto.ID, false);
 
-            // Without a cert, LastExamOn equals the load time, and ToModel then stores no
-            // last-tested date when it matches ExamOn.
-            LastExamOn = DateTimeOffset.Now;
+            // Without a cert there is no last exam, so ToModel stores no last-tested date.
+            LastExamOn = null;
             if (cert != null)
             {
                 var status = dataManager.GetStatus(cert.StatusID);
@@ -670,6 +670,7 @@ namespace Selvenor.Smartscan.ViewModels
         private void OnLocationIdChanged()
         {
             SubLocationsList = dataManager.GetSubLocationsList(LocationId, sessionViewModel.CustomerId);
+            SubLocationId = null;
         }
 
         /// <summary>

@@ -184,12 +184,17 @@ namespace Selvenor.Smartscan.ViewModels
                     FileExtension = ext
                 };
 
-                // All attachments are copied into one "scdocs" folder keyed by file name, so two
-                // different files with the same name share one copy.
+                // All attachments are copied into one "scdocs" folder keyed by file name; a file
+                // there is only used as it is when it is the media file itself (a capture).
                 var scDocsFolder = await FileSystem.Current.LocalStorage.CreateFolderAsync("scdocs", CreationCollisionOption.OpenIfExists);
                 var existsResult = await scDocsFolder.CheckExistsAsync(localDoc.FileName);
-                // An existing file of that name is kept as it is and not overwritten, so picking
-                // the same file twice copies it only once.
+                // A different file of that name is kept as it is and not overwritten; this one is
+                // copied under the document's ID instead.
+                if (existsResult != ExistenceCheckResult.NotFound && System.IO.Path.Combine(scDocsFolder.Path, localDoc.FileName) != this.mediaPicture.Path)
+                {
+                    localDoc.FileName = localDoc.DocumentID + System.IO.Path.GetExtension(path);
+                    existsResult = await scDocsFolder.CheckExistsAsync(localDoc.FileName);
+                }
                 if (existsResult == ExistenceCheckResult.NotFound)
                 {
                     var docs = await scDocsFolder.CreateFileAsync(localDoc.FileName, CreationCollisionOption.ReplaceExisting);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -150,9 +151,8 @@ namespace Selvenor.Smartscan.ViewModels
                 // Changes the DocumentDto that was passed in, so the caller's object is updated
                 // even before "UpdateDocument" is handled.
                 this.document.FolderID = this.FolderId;
+                this.document.FolderName = this.FoldersList.Single(c => c.Value == this.FolderId).Text;
                 this.document.Title = this.title;
-                // FolderName is not updated here, so after a folder change it still shows the old
-                // folder's name.
                 this.document.Summary = this.summary;
 
                 MessagingCenter.Send<BaseViewModel, DocumentDto>(this, "UpdateDocument", this.document);

@@ -261,7 +261,7 @@ namespace Selvenor.Smartscan.ViewModels
 
         async Task ExecuteRecordVideoCommand()
         {
-            // The capture is stored under the same directory and naming pattern as photos.
+            // The capture is stored under the same directory and naming pattern as photos, as mp4.
             await CrossMedia.Current.Initialize();
             if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakeVideoSupported)
             {
@@ -274,7 +274,7 @@ namespace Selvenor.Smartscan.ViewModels
                 var file = await CrossMedia.Current.TakeVideoAsync(new StoreVideoOptions
                 {
                     Directory = "scdocs",
-                    Name = $"{Guid.NewGuid()}.{"jpg"}"
+                    Name = $"{Guid.NewGuid()}.{"mp4"}"
                 });
 
                 if (file == null)

@@ -25,6 +25,10 @@ namespace Selvenor.Smartscan.ViewModels
             PeriodicitiesList = dataManager.GetPeriodicities();
 
 
+            // Read before ExamTypeId is set, whose change handler puts the type's default
+            // periodicity into the session.
+            var periodicityId = sessionViewModel.PeriodicityId;
+
             // A session value of zero means nothing chosen yet, so the first type is taken; an
             // unknown id or an empty list leaves ExamTypeId at zero.
             var type = sessionViewModel.InspectionTypeId == 0
@@ -32,9 +36,10 @@ namespace Selvenor.Smartscan.ViewModels
                 : ExamTypesList.FirstOrDefault(t => t.ID == sessionViewModel.InspectionTypeId);
             ExamTypeId = type == null ? 0 : type.ID;
 
-            PeriodicityItem = sessionViewModel.PeriodicityId == 0
-                ? PeriodicitiesList.FirstOrDefault()
-                : PeriodicitiesList.FirstOrDefault(p => p.ID == sessionViewModel.PeriodicityId);
+            // Nothing chosen yet keeps the type's default periodicity, or else the first one.
+            PeriodicityItem = periodicityId == 0
+                ? PeriodicityItem ?? PeriodicitiesList.FirstOrDefault()
+                : PeriodicitiesList.FirstOrDefault(p => p.ID == periodicityId);
         }
 
         public const string ExamTypeIdPropertyName = "ExamTypeId";
@@ -42,8 +47,8 @@ namespace Selvenor.Smartscan.ViewModels
         public int ExamTypeId
         {
             get { return examTypeId; }
-            // Changing the type resets the periodicity to that type's default, overwriting any
-            // interval the user picked earlier.
+            // Changing the type resets the periodicity to that type's default; the constructor
+            // then puts back the interval the session held before.
             set { SetProperty(ref examTypeId, value, ExamTypeIdPropertyName, OnExamTypeIdChanged); }
         }
 
