@@ -73,10 +73,16 @@ namespace Selvenor.Smartscan.Tests
         }
 
         [Fact]
-        public void Step4_MenuSyncSendsTheDeviceChangesAndBringsTheServerChanges()
+        public void Step4_MenuSyncSendsTheDeviceChangesAndBringsTheServerChangesAndReportsAFailedFileUpload()
         {
             var deviceMaker = Guid.NewGuid();
             var serverMaker = Guid.NewGuid();
+            var document = Guid.NewGuid().ToString();
+            var file = document + ".jpg";
+            File.WriteAllText(Path.Combine(app.Personal, file), "");
+            var onServer = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "files", "1", file));   // the server cannot store it
+            using (var db = Database())
+                db.Execute("INSERT INTO LocalDocument (DocumentID, Path, AlbumPath, Uploaded) VALUES (?, ?, '', 0)", document, file);
             DependencyService.Get<IDataManager>().InsertManufacturer(new DefaultScope.Manufacturer { ID = deviceMaker, Name = "Device maker", TenantID = 1 });
             server.Post("/DefaultScope/upload",
                 $"{{\"changes\":[{{\"table\":\"Manufacturer\",\"keys\":{{\"ID\":\"{serverMaker}\"}},\"deleted\":false,\"row\":{{\"ID\":\"{serverMaker}\",\"Name\":\"Server maker\",\"TenantID\":1}}}}]}}",
@@ -87,12 +93,16 @@ namespace Selvenor.Smartscan.Tests
             Assert.Contains("Do you really want to sync now?", screen.Text);
             screen.Run("ok");
             screen.WaitFor("Sync completed");
+            onServer.Delete();
+
+            Assert.Matches("Data sync-+\nTotal downloads[^-]*-+Files sync-+\nNetwork or server connection problems\\.", screen.Text);
 
             Assert.Contains("Device maker", server.Post("/DefaultScope/download", "{\"anchor\":null}", "alice", "alice123"));
             using (var db = Database())
             {
                 Assert.Equal("Server maker", db.ExecuteScalar<string>("SELECT Name FROM Manufacturer WHERE ID = ?", serverMaker));
                 Assert.Equal(0, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Manufacturer_tracking WHERE Oem_IsDirty = 1"));
+                db.Execute("DELETE FROM LocalDocument WHERE DocumentID = ?", document);
             }
         }
     }

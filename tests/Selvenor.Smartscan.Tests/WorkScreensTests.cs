@@ -136,7 +136,7 @@ namespace Selvenor.Smartscan.Tests
         }
 
         [Fact]
-        public void Step5_AwaitingSyncListsTheNewItemAndTheExamUntilTheNextSync()
+        public void Step5_AwaitingSyncListsTheNewItemAndTheExamsPageByPageUntilTheNextSync()
         {
             screen.Act("tap", "scan_large.png");
             screen.Run("scan {\"Id\":\"" + Item + "\",\"SerialNo\":\"CS-1002\",\"DivisionId\":1,\"CustomerId\":2,"
@@ -146,9 +146,16 @@ namespace Selvenor.Smartscan.Tests
             screen.Act("type", "Entry \"\": ", "5");
             screen.Act("tap", "Button \"Pass\"");
             screen.Act("tap", "Toolbar \"Save\"");
+            using (var db = Database())
+                for (var i = 1; i <= 15; i++)
+                    db.Execute("INSERT INTO CurrentInspection (ID, ItemID, TestedOn, NextTestOn, IsCurrentCert, IsCurrentTypedCert, FromMobile, TenantID) "
+                        + "SELECT ?, ItemID, TestedOn, NextTestOn, 0, 0, 1, TenantID FROM CurrentInspection WHERE ID = ?",
+                        $"ce000000-0000-4000-a000-{100 + i:D12}", "ce000000-0000-4000-a000-000000000001");
 
             Open("7");
-            Assert.Contains("0: CS-1002 |", screen.Text);
+            Assert.Matches(@"14: CS-1001 [^\n]*\n\[\d+\] Label ""Load more...""$", screen.Text);    // the first page of 16
+            screen.Act("tap", "Load more...");
+            Assert.Matches("15: CS-1002 [^\n]*$", screen.Text);
             screen.Act("tab", "Items");
             Assert.Contains("0: NEW-7 |", screen.Text);
 

@@ -82,14 +82,22 @@ namespace Selvenor.Smartscan.ViewModels
 
         Task ExecuteExamRefreshCommand()
         {
-            // Runs on a worker thread, so the list and property changes below happen off the UI
-            // thread.
-            return Task.Run(() =>
+            // Runs on the main thread, so the list and property changes below happen on the UI
+            // thread. A failed load is logged and shown and leaves the offset.
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                LoadExams();
-                // The offset moves one page ahead after each load, so the next refresh asks for
-                // the following page.
-                ExamsPageOffset += PageSize;
+                try
+                {
+                    LoadExams();
+                    // The offset moves one page ahead after each load, so the next refresh asks
+                    // for the following page.
+                    ExamsPageOffset += PageSize;
+                }
+                catch (Exception exception)
+                {
+                    Log.Error(null, exception);
+                    ShowErrorMessage();
+                }
                 ExamIsRefreshing = false;
             });
         }

@@ -87,12 +87,21 @@ namespace Selvenor.Smartscan.ViewModels
         }
         Task ExecuteItemRefreshCommand()
         {            
-            // Runs on a worker thread; loading the page and moving the offset happen in that order
-            // so LoadItems works out ItemCanLoadMore from the offset before it moves.
-            return Task.Run(() =>
+            // Runs on the main thread, which owns the bound list; loading the page and moving the
+            // offset happen in that order so LoadItems works out ItemCanLoadMore from the offset
+            // before it moves. A failed load is logged and shown and leaves the offset.
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                LoadItems();
-                ItemsPageOffset += PageSize;
+                try
+                {
+                    LoadItems();
+                    ItemsPageOffset += PageSize;
+                }
+                catch (Exception exception)
+                {
+                    Log.Error(null, exception);
+                    ShowErrorMessage();
+                }
                 // Clearing the flag after the load ends the pull-to-refresh state; while it was
                 // set, LoadItems appended instead of replacing.
                 ItemIsRefreshing = false;
@@ -140,10 +149,18 @@ namespace Selvenor.Smartscan.ViewModels
         }
         Task ExecuteExamRefreshCommand()
         {
-            return Task.Run(() =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                LoadExams();
-                ExamsPageOffset += PageSize;
+                try
+                {
+                    LoadExams();
+                    ExamsPageOffset += PageSize;
+                }
+                catch (Exception exception)
+                {
+                    Log.Error(null, exception);
+                    ShowErrorMessage();
+                }
                 ExamIsRefreshing = false;
             });
         }

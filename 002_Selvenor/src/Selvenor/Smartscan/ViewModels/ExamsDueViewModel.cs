@@ -126,17 +126,26 @@ namespace Selvenor.Smartscan.ViewModels
                                         ?? (this.overdueRefreshCommand = new Command(async () => await this.ExecuteOverdueRefreshCommand()));
 
         /// <summary>
-        /// This runs on a thread-pool thread, so the list changes and property notifications happen
-        /// off the UI thread. The offset moves forward only after the page has loaded.
+        /// This runs on the main thread, so the list changes and property notifications happen on
+        /// the UI thread. The offset moves forward only after the page has loaded; a failed load
+        /// is logged and shown.
         /// </summary>
         Task ExecuteOverdueRefreshCommand()
         {
-            return Task.Run(() =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                this.LoadOverdue();
-                // Example: after the first load the offset is 15. This load fetches rows 15–29,
-                // then the offset becomes 30.
-                this.OverduePageOffset += PageSize;
+                try
+                {
+                    this.LoadOverdue();
+                    // Example: after the first load the offset is 15. This load fetches rows
+                    // 15–29, then the offset becomes 30.
+                    this.OverduePageOffset += PageSize;
+                }
+                catch (Exception e)
+                {
+                    this.Log.Error(null, e);
+                    this.ShowErrorMessage();
+                }
                 // Cleared after the load. LoadOverdue uses this flag to decide whether to append
                 // or replace, so it must still be true while the load runs.
                 this.OverdueIsRefreshing = false;
@@ -190,11 +199,19 @@ namespace Selvenor.Smartscan.ViewModels
         /// </summary>
         Task ExecuteOverdueReloadCommand()
         {
-            return Task.Run(() =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                this.OverduePageOffset = 0;
-                this.LoadOverdue();
-                this.OverduePageOffset = PageSize;
+                try
+                {
+                    this.OverduePageOffset = 0;
+                    this.LoadOverdue();
+                    this.OverduePageOffset = PageSize;
+                }
+                catch (Exception e)
+                {
+                    this.Log.Error(null, e);
+                    this.ShowErrorMessage();
+                }
             });
         }
 
@@ -224,10 +241,18 @@ namespace Selvenor.Smartscan.ViewModels
 
         Task ExecuteTodaydueRefreshCommand()
         {
-            return Task.Run(() =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                this.LoadTodaydue();
-                this.TodayduePageOffset += PageSize;
+                try
+                {
+                    this.LoadTodaydue();
+                    this.TodayduePageOffset += PageSize;
+                }
+                catch (Exception e)
+                {
+                    this.Log.Error(null, e);
+                    this.ShowErrorMessage();
+                }
                 this.TodaydueIsRefreshing = false;
             });
         }
@@ -276,10 +301,18 @@ namespace Selvenor.Smartscan.ViewModels
 
         Task ExecuteSoondueRefreshCommand()
         {
-            return Task.Run(() =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                this.LoadSoondue();
-                this.SoonduePageOffset += PageSize;
+                try
+                {
+                    this.LoadSoondue();
+                    this.SoonduePageOffset += PageSize;
+                }
+                catch (Exception e)
+                {
+                    this.Log.Error(null, e);
+                    this.ShowErrorMessage();
+                }
                 this.SoondueIsRefreshing = false;
             });
         }
@@ -324,11 +357,19 @@ namespace Selvenor.Smartscan.ViewModels
 
         Task ExecuteSoondueReloadCommand()
         {
-            return Task.Run(() =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                this.SoonduePageOffset = 0;
-                this.LoadSoondue();
-                this.SoonduePageOffset = PageSize;
+                try
+                {
+                    this.SoonduePageOffset = 0;
+                    this.LoadSoondue();
+                    this.SoonduePageOffset = PageSize;
+                }
+                catch (Exception e)
+                {
+                    this.Log.Error(null, e);
+                    this.ShowErrorMessage();
+                }
             });
         }
 

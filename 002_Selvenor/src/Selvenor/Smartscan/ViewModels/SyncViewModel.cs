@@ -293,7 +293,7 @@ namespace Selvenor.Smartscan.ViewModels
                 {
                     if (stats.Item2.Error is System.Net.WebException)
                     {
-                        Statistics = "Network or server connection problems.";
+                        sb.AppendLine("Network or server connection problems.");
                     }
                     else
                     {
@@ -313,8 +313,6 @@ namespace Selvenor.Smartscan.ViewModels
                     sb.AppendLine("Ellapsed Time   : " + SessionViewModel.DurationToString(syncDuration.Elapsed.Subtract(dataSyncPoint)));
                 }
             
-            // Assigned last, so it replaces any Statistics text set in the file-sync error
-            // branches above.
             Statistics = "Sync completed" + Environment.NewLine + sb;
         }
     }
