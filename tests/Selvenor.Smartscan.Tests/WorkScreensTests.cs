@@ -144,7 +144,7 @@ namespace Selvenor.Smartscan.Tests
         }
 
         [Fact]
-        public void Step5_AwaitingSyncListsTheNewItemAndTheExamUntilTheNextSync()
+        public void Step5_AwaitingSyncListsTheNewItemAndTheExamsPageByPageUntilTheNextSync()
         {
             Open("5");                                                                  // the session's sub-location
             Open("0");
@@ -161,10 +161,16 @@ namespace Selvenor.Smartscan.Tests
                 var exam = db.Query<InspectionDto>("SELECT * FROM CurrentInspection WHERE ItemID = ? AND FromMobile = 1", Guid.Parse(Item)).Single();
                 Assert.Equal("Hull Yard", db.ExecuteScalar<string>("SELECT Name FROM Location WHERE ID = ?", exam.LocationID));
                 Assert.Null(exam.LastTestedOn);                                         // no exam before
+                for (var i = 1; i <= 15; i++)
+                    db.Execute("INSERT INTO CurrentInspection (ID, ItemID, TestedOn, NextTestOn, IsCurrentCert, IsCurrentTypedCert, FromMobile, TenantID) "
+                        + "SELECT ?, ItemID, TestedOn, NextTestOn, 0, 0, 1, TenantID FROM CurrentInspection WHERE ID = ?",
+                        $"ce000000-0000-4000-a000-{100 + i:D12}", "ce000000-0000-4000-a000-000000000001");
             }
 
             Open("7");
-            Assert.Contains("0: CS-1002 |", screen.Text);
+            Assert.Matches(@"14: CS-1001 [^\n]*\n\[\d+\] Label ""Load more...""$", screen.Text);    // the first page of 16
+            screen.Act("tap", "Load more...");
+            Assert.Matches("15: CS-1002 [^\n]*$", screen.Text);
             screen.Act("tab", "Items");
             Assert.Contains("0: NEW-7 |", screen.Text);
 
