@@ -113,9 +113,12 @@ namespace Selvenor.Smartscan.Tests
             screen.Run("ok");
             Assert.Contains("Entry \"\": NEW-7", screen.Text);
             screen.Act("pick", "(Lifting Accessories", "Lifting Equipment");
+            screen.ActUnder("type", "Scan ID", "NEW_7");
             screen.Act("tap", "Toolbar \"Save\"");
 
             Assert.Contains("0: NEW-7 | Lifting Equipment", Search("NEW-7"));
+            screen.Act("type", "Scan id", "NEW_7");
+            Assert.Contains("0: NEW-7 |", screen.ActUnder("tap", "Scan id\": NEW_7"));  // '_' as typed
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Selvenor.Smartscan.Ui.Views;
 using Xamarin.Forms;
@@ -155,7 +156,15 @@ namespace Selvenor.Smartscan.ViewModels
                                               // IsBusy is set around the serial search here, while
                                               // the scan ID search sets it itself.
                                               IsBusy = true;
-                                              await ExecuteSearchSerialNoCommand(SerialNo);
+                                              try
+                                              {
+                                                await ExecuteSearchSerialNoCommand(SerialNo);
+                                              }
+                                              catch (Exception exception)
+                                              {
+                                                Log.Error(null, exception);
+                                                ShowErrorMessage();
+                                              }
                                               IsBusy = false;
                                             }));
 
@@ -218,7 +227,7 @@ namespace Selvenor.Smartscan.ViewModels
       // Translates the user's wildcard syntax into a LIKE expression: '!' matches any run of
       // characters and '?' matches exactly one. Literal '%' and '_' are backslash-escaped, so
       // typing them never acts as a wildcard. Example: "AB!7?" gives ("LIKE", "AB%7_"), and "A_1"
-      // gives ("=", "A\_1"). Null is treated as empty, which yields ("=", "").
+      // gives ("=", "A_1"). Null is treated as empty, which yields ("=", "").
       if (string.IsNullOrEmpty(pattern))
         pattern = string.Empty;
 
@@ -266,9 +275,10 @@ namespace Selvenor.Smartscan.ViewModels
         expression += pattern[i].ToString();
       }
 
-      // Single quotes are doubled last, after the wildcard translation, so the expression can sit
-      // inside a quoted string literal.
-      expression = expression.Replace("'", "''");
+      // The expression is bound as a parameter, and only LIKE reads the backslash escapes, so the
+      // exact match takes the text without them.
+      if (sqlOperator == "=")
+        expression = Regex.Replace(expression, @"\\(.)", "$1", RegexOptions.Singleline);
       return new KeyValuePair<string, string>(sqlOperator, expression);
     }
 
@@ -415,20 +425,28 @@ namespace Selvenor.Smartscan.ViewModels
       if (string.IsNullOrEmpty(pattern)) return;
 
       IsBusy = true;
-      // The pattern is searched as a scan ID, and a later refresh pages by scan ID because
-      // FilteredBySerialNo is cleared.
-      var items = FindItemsByScanId(pattern, 0, PageSize).ToList();
-      currentSearchPattern = pattern;
-      FilteredBySerialNo = false;
-      PageOffsetSearch = 0;
-      SearchItemsList = new ObservableCollection<ItemSummaryDto>(items);
-      CanLoadMoreSearch = items.Count >= PageSize;
-      if (!items.Any())
+      try
       {
-        var addOption =
-          await Dialog.ConfirmAsync("Would you like to create one now?", "No item found", "YES",
-            "NO");
-        if (addOption) await ExecuteAddItemCommand(pattern);
+        // The pattern is searched as a scan ID, and a later refresh pages by scan ID because
+        // FilteredBySerialNo is cleared.
+        var items = FindItemsByScanId(pattern, 0, PageSize).ToList();
+        currentSearchPattern = pattern;
+        FilteredBySerialNo = false;
+        PageOffsetSearch = 0;
+        SearchItemsList = new ObservableCollection<ItemSummaryDto>(items);
+        CanLoadMoreSearch = items.Count >= PageSize;
+        if (!items.Any())
+        {
+          var addOption =
+            await Dialog.ConfirmAsync("Would you like to create one now?", "No item found", "YES",
+              "NO");
+          if (addOption) await ExecuteAddItemCommand(pattern);
+        }
+      }
+      catch (Exception exception)
+      {
+        Log.Error(null, exception);
+        ShowErrorMessage();
       }
       IsBusy = false;
     }
@@ -462,8 +480,16 @@ namespace Selvenor.Smartscan.ViewModels
           IsBusy = false;
           return;
         }
-        if (FilteredBySerialNo) RefreshSearchSerialNo(currentSearchPattern);
-        else RefreshSearchScanId(currentSearchPattern);
+        try
+        {
+          if (FilteredBySerialNo) RefreshSearchSerialNo(currentSearchPattern);
+          else RefreshSearchScanId(currentSearchPattern);
+        }
+        catch (Exception exception)
+        {
+          Log.Error(null, exception);
+          ShowErrorMessage();
+        }
         IsRefreshingSearch = false;
         IsBusy = false;
       });
@@ -631,16 +657,24 @@ namespace Selvenor.Smartscan.ViewModels
       return Task.Run(() =>
       {
         IsBusy = true;
-        // Loads the page after the current one and appends it on the UI thread. It uses the same
-        // offset and CanLoadMore rule as the search paging.
-        var newItems = LookupItems(PageOffsetLookup + PageSize, PageSize).ToList();
-        var totalCount = LookupItemsList.Count + newItems.Count;
-        Device.BeginInvokeOnMainThread(() =>
+        try
         {
-          foreach (var newItem in newItems) LookupItemsList.Add(newItem);
-        });
-        PageOffsetLookup = PageOffsetLookup + PageSize;
-        CanLoadMoreLookup = totalCount >= PageOffsetLookup + PageSize;
+          // Loads the page after the current one and appends it on the UI thread. It uses the same
+          // offset and CanLoadMore rule as the search paging.
+          var newItems = LookupItems(PageOffsetLookup + PageSize, PageSize).ToList();
+          var totalCount = LookupItemsList.Count + newItems.Count;
+          Device.BeginInvokeOnMainThread(() =>
+          {
+            foreach (var newItem in newItems) LookupItemsList.Add(newItem);
+          });
+          PageOffsetLookup = PageOffsetLookup + PageSize;
+          CanLoadMoreLookup = totalCount >= PageOffsetLookup + PageSize;
+        }
+        catch (Exception exception)
+        {
+          Log.Error(null, exception);
+          ShowErrorMessage();
+        }
         IsRefreshingLookup = false;
         IsBusy = false;
       });
@@ -682,7 +716,6 @@ namespace Selvenor.Smartscan.ViewModels
 
     /// <summary>
     /// Each filter change restarts paging at 0 and replaces the list rather than appending to it.
-    /// If loading fails, IsBusy is not reset here.
     /// </summary>
     private void OnDescriptionIdChanged()
     {
@@ -699,6 +732,7 @@ namespace Selvenor.Smartscan.ViewModels
       {
         Log.Error("Error", exception);
         ShowErrorMessage();
+        IsBusy = false;
       }
     }
 
