@@ -95,13 +95,31 @@ namespace Selvenor.Smartscan.Tests
         public void Step3_EditItemAddsAManufacturerAndSavesAndViewItemShowsItWithTheExamDates()
         {
             ScanTheItem();
+            using (var db = Database())
+                db.Execute("UPDATE Question SET IsActive = 0 WHERE ID = 10");     // no general custom field
             screen.Act("tap", "Edit item");
+            var changes = screen.Changes(screen.ViewModel<ItemEditViewModel>());
+            screen.Run("tap " + System.Text.RegularExpressions.Regex.Match(screen.Text, @"\(Lifting Accessories[^\n]*\n\[(\d+)\] Button").Groups[1].Value);
+            screen.Act("type", "Enter group name", "Hoists");
+            screen.Act("tap", "Toolbar \"Save\"");
+            Assert.Contains("Picker \"\": Hoists (", screen.Text);               // the new group, picked
+            Assert.Contains("AnyExtField", changes);                             // it has no group custom fields
+            screen.Run("back");
+            using (var db = Database())
+                db.Execute("UPDATE Question SET IsActive = 1 WHERE ID = 10");
+            screen.Act("tap", "Edit item");
+            changes = screen.Changes(screen.ViewModel<ItemEditViewModel>());
+            screen.Act("tap", "barcode.png");
+            screen.Run("scan SCAN-0001B");
+            screen.Act("tap", "textbox.png");
+            Assert.Contains("ScanId", changes);                                  // on the main thread
+            Assert.Contains("ORCertNo", changes);
             var line = System.Text.RegularExpressions.Regex.Match(screen.Text, @"\[(\d+)\] Picker[^\n]*Gunnebo[^\n]*\n\[(\d+)\] Button").Groups[2].Value;
             screen.Run("tap " + line);
             screen.Act("type", "Enter manufacturer name", "Demag");
             screen.Act("tap", "Toolbar \"Save\"");
             Assert.Contains("Picker \"\": Demag (", screen.Text);
-            screen.Act("type", "Entry \"\": OR-0001", "OR-0001B");
+            screen.ActUnder("type", "O.R No", "OR-0001B");
             screen.Act("tap", "Toolbar \"Save\"");
             screen.Act("tap", "View item");
 

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Selvenor.Smartscan.Device;
@@ -100,6 +103,31 @@ namespace Selvenor.Smartscan.Tests
             Act("type", "Username", "alice");
             Act("type", "Password", "alice123");
             Act("tap", "Log in");
+        }
+
+        /// <summary>
+        /// The view model of the page in front on the main page.
+        /// </summary>
+        public T ViewModel<T>() => phone.OnMain(() => (T)((MainPage)Application.Current.MainPage).Detail.Navigation.NavigationStack.Last().BindingContext);
+
+        /// <summary>
+        /// The names of the view model's property changes from now on, as a binding sees them: a
+        /// change raised off the main thread is marked so.
+        /// </summary>
+        public List<string> Changes(INotifyPropertyChanged viewModel)
+        {
+            var changes = new List<string>();
+            phone.OnMain(() =>
+            {
+                var main = Thread.CurrentThread;
+                viewModel.PropertyChanged += (s, e) =>
+                {
+                    lock (changes)
+                        changes.Add(e.PropertyName + (Thread.CurrentThread == main ? "" : " (off the main thread)"));
+                };
+                return true;
+            });
+            return changes;
         }
 
         /// <summary>

@@ -109,13 +109,27 @@ namespace Selvenor.Smartscan.Tests
         public void Step3_AnUnknownSerialIsOfferedForAddingAndTheSavedItemIsFound()
         {
             OpenItems();
+            screen.Act("tap", "Toolbar \"Add\"");
+            Assert.True(screen.ViewModel<ItemAddViewModel>().AnyExtField);     // a general custom field, none for Lifting Accessories
+            screen.Run("back");
+            using (var db = Database())
+                db.Execute("UPDATE Question SET IsActive = 0 WHERE ID = 10");     // no general custom field
             Search("NEW-7");
             screen.Run("ok");
             Assert.Contains("Entry \"\": NEW-7", screen.Text);
+            var changes = screen.Changes(screen.ViewModel<ItemAddViewModel>());
+            screen.Act("tap", "barcode.png");
+            screen.Run("scan SCAN-0007");
+            screen.Run("tap " + Regex.Match(screen.Text, @"O.R No\n[^\n]*\n\[(\d+)\]").Groups[1].Value);
             screen.Act("pick", "(Lifting Accessories", "Lifting Equipment");
             screen.Act("tap", "Toolbar \"Save\"");
+            using (var db = Database())
+                db.Execute("UPDATE Question SET IsActive = 1 WHERE ID = 10");
 
             Assert.Contains("0: NEW-7 | Lifting Equipment", Search("NEW-7"));
+            Assert.Contains("AnyExtField", changes);                             // Lifting Equipment brought group custom fields
+            Assert.Contains("ScanId", changes);                                  // on the main thread
+            Assert.Contains("ORCertNo", changes);
         }
 
         [Fact]

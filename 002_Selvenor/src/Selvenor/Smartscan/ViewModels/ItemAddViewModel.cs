@@ -257,9 +257,9 @@ namespace Selvenor.Smartscan.ViewModels
         public IList<ExtFieldDto> ExtFields
         {
             get => extFields;
-            // AnyExtField is true only when both the general and the group custom field lists have
-            // entries. It is recomputed whenever either list is replaced.
-            set => SetProperty(ref extFields, value, ExtFieldsPropertyName, () => anyExtField = extFields != null && extFields.Any() && groupExtFields != null && groupExtFields.Any());
+            // AnyExtField is true when the general or the group custom field list has entries. It
+            // is recomputed whenever either list is replaced.
+            set => SetProperty(ref extFields, value, ExtFieldsPropertyName, () => AnyExtField = extFields != null && extFields.Any() || groupExtFields != null && groupExtFields.Any());
         }
 
         public Command GenerateORCertNoCommand =>
@@ -268,7 +268,7 @@ namespace Selvenor.Smartscan.ViewModels
         public IList<GroupExtFieldDto> GroupExtFields
         {
             get => groupExtFields;
-            set => SetProperty(ref groupExtFields, value, GroupExtFieldsPropertyName, () => anyExtField = extFields != null && extFields.Any() && groupExtFields != null && groupExtFields.Any());
+            set => SetProperty(ref groupExtFields, value, GroupExtFieldsPropertyName, () => AnyExtField = extFields != null && extFields.Any() || groupExtFields != null && groupExtFields.Any());
         }
 
         public bool IsFixed
@@ -430,19 +430,17 @@ namespace Selvenor.Smartscan.ViewModels
         }
 #pragma warning restore 1998
 
-        private Task ExecuteGenerateORCertNoCommand()
+        private async Task ExecuteGenerateORCertNoCommand()
         {
             try
             {
-                // The generated key is assigned to ORCertNo on a background task.
-                return Task.Run(() => ORCertNo = Generator.GetUniqueKey2());
+                // The key is made on a background task, and ORCertNo is set on the UI thread.
+                ORCertNo = await Task.Run(() => Generator.GetUniqueKey2());
             }
             catch (Exception e)
             {
                 Log.Error(null, e);
             }
-
-            return null;
         }
 
         private async Task ExecuteSaveAndNewCommand()
@@ -575,28 +573,22 @@ namespace Selvenor.Smartscan.ViewModels
         }
 
         /// <summary>
-        /// The scan runs on a background task. An empty or null result leaves ScanId unchanged and
+        /// The scan is awaited on the UI thread. An empty or null result leaves ScanId unchanged and
         /// shows an alert instead.
         /// </summary>
-        private Task ExecuteScanScanIdCommand()
+        private async Task ExecuteScanScanIdCommand()
         {
-            return Task.Run(async () =>
-            {
-                string barcode = await barcodeService.Scan(NavigationService);
-                if (!string.IsNullOrEmpty(barcode)) ScanId = barcode;
-                else await Dialog.AlertAsync("Barcode scan", "No barcode read.");
-            });
+            string barcode = await barcodeService.Scan(NavigationService);
+            if (!string.IsNullOrEmpty(barcode)) ScanId = barcode;
+            else await Dialog.AlertAsync("No barcode read.", "Barcode scan");
         }
 
-        private Task ExecuteScanSerialNoCommand()
+        private async Task ExecuteScanSerialNoCommand()
         {
-            return Task.Run(async () =>
-            {
-                // Same behaviour as the scan ID scan, but the result goes to SerialNo.
-                string barcode = await barcodeService.Scan(NavigationService);
-                if (!string.IsNullOrEmpty(barcode)) SerialNo = barcode;
-                else await Dialog.AlertAsync("Barcode scan", "No barcode read.");
-            });
+            // Same behaviour as the scan ID scan, but the result goes to SerialNo.
+            string barcode = await barcodeService.Scan(NavigationService);
+            if (!string.IsNullOrEmpty(barcode)) SerialNo = barcode;
+            else await Dialog.AlertAsync("No barcode read.", "Barcode scan");
         }
 
         /// <summary>
@@ -606,7 +598,7 @@ namespace Selvenor.Smartscan.ViewModels
         private void OnGroupChanged()
         {
             SubGroupsList.Replace(dataManager.GetSubGroupsList(GroupId));
-            SubGroup = SubGroupsList.First();
+            SubGroup = SubGroupsList.FirstOrDefault();
             // A non-empty subgroup refreshes the custom fields through OnSubGroupChanged further
             // down the cascade. Only an empty subgroup leaves the group level to refresh here.
             if (SubGroupId == Guid.Empty) RefreshGroupExtFields();
@@ -615,7 +607,7 @@ namespace Selvenor.Smartscan.ViewModels
         private void OnSubGroupChanged()
         {
             DescriptionsList.Replace(dataManager.GetDescriptionsList(SubGroupId));
-            Description = DescriptionsList.First();
+            Description = DescriptionsList.FirstOrDefault();
             // Same pattern one level down: a non-empty description refreshes through
             // OnDescriptionChanged.
             if (DescriptionId == Guid.Empty) RefreshGroupExtFields();

@@ -18,7 +18,7 @@ namespace Selvenor.Smartscan.ViewModels
         public static readonly string DivisionPropertyName = "Division";
         public static readonly string ExtFieldsPropertyName = "ExtFields";
         public static readonly string GroupExtFieldsPropertyName = "GroupExtFields";
-        public static readonly string GroupIdPropertyName = "GroupId";
+        public static readonly string ProductGroupPropertyName = "ProductGroup";
         public static readonly string GroupsListPropertyName = "GroupsList";
         public static readonly string IsFixedPropertyName = "IsFixed";
         public static readonly string LocationPropertyName = "Location";
@@ -182,8 +182,8 @@ namespace Selvenor.Smartscan.ViewModels
             assignee =
                 assigneesList.FirstOrDefault(l => l.Value == item.AssigneeID) ?? assigneesList.First();
 
-            // These two setters also recompute anyExtField. It becomes true only when both lists
-            // are non-null and non-empty.
+            // These two setters also recompute AnyExtField. It becomes true when either list is
+            // non-null and non-empty.
             ExtFields = item.ExtFieldDtos;
 
             GroupExtFields = item.GroupExtFieldDtos;
@@ -299,10 +299,9 @@ namespace Selvenor.Smartscan.ViewModels
             get { return extFields; }
             set
             {
-                // The anyExtField field is written directly here, not through the AnyExtField
-                // property.
+                // AnyExtField is set through its property, so its change is raised.
                 SetProperty(ref extFields, value, ExtFieldsPropertyName,
-                    () => anyExtField = extFields != null && extFields.Any() && groupExtFields != null && groupExtFields.Any());
+                    () => AnyExtField = extFields != null && extFields.Any() || groupExtFields != null && groupExtFields.Any());
             }
         }
 
@@ -317,14 +316,14 @@ namespace Selvenor.Smartscan.ViewModels
             set
             {
                 SetProperty(ref groupExtFields, value, GroupExtFieldsPropertyName,
-                    () => anyExtField = extFields != null && extFields.Any() && groupExtFields != null && groupExtFields.Any());
+                    () => AnyExtField = extFields != null && extFields.Any() || groupExtFields != null && groupExtFields.Any());
             }
         }
 
         public SelectOption<Guid> ProductGroup
         {
             get { return productGroup; }
-            set { SetProperty(ref productGroup, value, GroupIdPropertyName, OnGroupChanged); }
+            set { SetProperty(ref productGroup, value, ProductGroupPropertyName, OnGroupChanged); }
         }
 
         public SelectOptionsCollection<Guid> GroupsList
@@ -572,19 +571,18 @@ namespace Selvenor.Smartscan.ViewModels
         }
 
         /// <summary>
-        /// The key is generated on a worker thread, and the ORCertNo setter runs on that thread.
+        /// The key is generated on a worker thread, and the ORCertNo setter runs on the UI thread.
         /// </summary>
-        private Task ExecuteGenerateORCertNoCommand()
+        private async Task ExecuteGenerateORCertNoCommand()
         {
             try
             {
-                return Task.Run(() => ORCertNo = Generator.GetUniqueKey2());
+                ORCertNo = await Task.Run(() => Generator.GetUniqueKey2());
             }
             catch (Exception ex)
             {
                 Log.Error(null, ex);
             }
-            return null;
         }
 
         /// <summary>
@@ -697,54 +695,45 @@ namespace Selvenor.Smartscan.ViewModels
         }
 
         /// <summary>
-        /// The scan runs on a worker thread. An empty or null result leaves ScanId unchanged and
+        /// The scan is awaited on the UI thread. An empty or null result leaves ScanId unchanged and
         /// shows an alert.
         /// </summary>
-        private Task ExecuteScanScanIdCommand()
+        private async Task ExecuteScanScanIdCommand()
         {
             try
             {
-                // The returned task is not awaited inside this try, so errors raised during the
-                // scan are not caught by this catch.
-                return Task.Run(async () =>
-                {
-                    var barcode = await barcodeService.Scan(NavigationService);
-                    if (!string.IsNullOrEmpty(barcode))
-                        ScanId = barcode;
-                    else
-                        await Dialog.AlertAsync("Barcode scan", "No barcode read.");
-                });
+                // The scan is awaited inside this try, so errors raised during the scan are caught.
+                var barcode = await barcodeService.Scan(NavigationService);
+                if (!string.IsNullOrEmpty(barcode))
+                    ScanId = barcode;
+                else
+                    await Dialog.AlertAsync("No barcode read.", "Barcode scan");
             }
             catch (Exception ex)
             {
                 Log.Error(null, ex);
                 ShowErrorMessage();
             }
-            return null;
         }
 
         /// <summary>
         /// Same flow as the scan ID scan, but the result goes into SerialNo.
         /// </summary>
-        private Task ExecuteScanSerialNoCommand()
+        private async Task ExecuteScanSerialNoCommand()
         {
             try
             {
-                return Task.Run(async () =>
-                {
-                    var barcode = await barcodeService.Scan(NavigationService);
-                    if (!string.IsNullOrEmpty(barcode))
-                        SerialNo = barcode;
-                    else
-                        await Dialog.AlertAsync("Barcode scan", "No barcode read.");
-                });
+                var barcode = await barcodeService.Scan(NavigationService);
+                if (!string.IsNullOrEmpty(barcode))
+                    SerialNo = barcode;
+                else
+                    await Dialog.AlertAsync("No barcode read.", "Barcode scan");
             }
             catch (Exception ex)
             {
                 Log.Error(null, ex);
                 ShowErrorMessage();
             }
-            return null;
         }
 
         #endregion
@@ -770,7 +759,7 @@ namespace Selvenor.Smartscan.ViewModels
         private void OnGroupChanged()
         {
             SubGroupsList.Replace(dataManager.GetSubGroupsList(GroupId));
-            SubGroup = SubGroupsList.First();
+            SubGroup = SubGroupsList.FirstOrDefault();
             // When the new sub-group is empty, no description cascade refreshes the extra fields,
             // so they are refreshed here.
             if (SubGroupId == Guid.Empty)
@@ -801,7 +790,7 @@ namespace Selvenor.Smartscan.ViewModels
         private void OnSubGroupChanged()
         {
             DescriptionsList.Replace(dataManager.GetDescriptionsList(SubGroupId));
-            Description = DescriptionsList.First();
+            Description = DescriptionsList.FirstOrDefault();
             if (DescriptionId == Guid.Empty)
             {
                 RefreshGroupExtFields();
