@@ -67,13 +67,13 @@ namespace Selvenor.Smartscan.Ui.Views
             if (extFields == null || groupExtFields == null)
                 return;
 
-            // The section is only created when one list has entries; if both are empty no
-            // "Specific features" section is added.
+            // The old section is removed first; a new one is only created when one list has
+            // entries, so if both are empty no "Specific features" section is left.
+            if (fieldsSection != null && mainTable.Root.Contains(fieldsSection))
+                mainTable.Root.Remove(fieldsSection);
+
             if (extFields.Count > 0 || groupExtFields.Count > 0)
             {
-                if (fieldsSection != null && mainTable.Root.Contains(fieldsSection))
-                    mainTable.Root.Remove(fieldsSection);
-
                 fieldsSection = CreateFieldsSection();
                 // Index 2 puts the section after Identity and Ownership and before Notes, so the
                 // XAML must keep those first two sections.
