@@ -65,6 +65,12 @@ namespace Selvenor.Smartscan.Tests
             }
 
             screen.Run("back");
+            var sync = DependencyService.Get<ISyncService>();
+            sync.Config(new Uri("http://127.0.0.1:1"));                                 // the server cannot be reached
+            screen.Act("tap", "Log in");
+            Assert.Contains("Network or server connection problems.", screen.Text);
+            screen.Run("ok");
+            sync.Config(new Uri(server.Url));
             screen.Act("tap", "Log in");
 
             Assert.IsType<MainPage>(app.Phone.OnMain(() => Application.Current.MainPage));

@@ -67,6 +67,10 @@ namespace Selvenor.Smartscan.Tests
 
             Assert.Contains("0: CS-1002 |", Search("CS-1002"));
             screen.Act("tap", "Button \"Scan\"");
+            screen.Run("back");                                                         // leaves the scanner unread
+            Assert.Contains("No barcode read.", screen.WaitFor("No barcode read."));
+            screen.Run("ok");
+            screen.Act("tap", "Button \"Scan\"");
             Assert.Contains("0: CS-1001 |", screen.Run("scan SCAN-0001"));
             Assert.Matches("0: CS-1001 [^\n]*\n  1: CS-1002 [^\n]*$", Search("CS-100?"));   // active, this division
             Assert.Matches("0: CS-1002 [^\n]*$", Search("!02"));

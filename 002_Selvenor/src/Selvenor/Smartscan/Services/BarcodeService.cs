@@ -8,7 +8,7 @@ namespace Selvenor.Smartscan.Services
     {
         /// <summary>
         /// Opens the scanner page and returns a task that completes with the text of the first
-        /// barcode scanned.
+        /// barcode scanned, or with null when the page is left with Back.
         /// </summary>
         public Task<string> Scan(INavigationService navigationService)
         {
@@ -22,10 +22,13 @@ namespace Selvenor.Smartscan.Services
                                    Title = "Barcode scanning..."
                                };
 
+            var scanned = false;
             scanPage.OnScanResult += (result) =>
             {
-                // Scanning stops at the first result, so later reads do not try to complete the
-                // task a second time.
+                // Scanning stops at the first result, and reads that arrive before the stop takes
+                // effect are ignored, so the task is completed once.
+                if (scanned) return;
+                scanned = true;
                 scanPage.IsScanning = false;
 
                 // Navigation must run on the UI thread, and the scanner page is removed before the
@@ -37,10 +40,12 @@ namespace Selvenor.Smartscan.Services
                 });
             };
 
+            // Leaving with Back before a scan completes the task with no barcode.
+            scanPage.Disappearing += (sender, e) => { if (!scanned) tcs.TrySetResult(null); };
+
             Device.BeginInvokeOnMainThread(async () => { await navigationService.NavigateToAsync(scanPage); });
             scanPage.IsScanning = true;
 
-            // The task only completes on a scan; leaving with Back never completes it.
             return tcs.Task;
         }
     }

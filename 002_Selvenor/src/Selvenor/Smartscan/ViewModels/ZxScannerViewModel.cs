@@ -45,11 +45,17 @@ namespace Selvenor.Smartscan.ViewModels
                     return;
                 }
 
+                // The ids below are read before any session field is set, so a missing one leaves
+                // the session as it was.
+                var customerId = (int) scannedText.CustomerId;
+                var examTypeId = (int) scannedText.ExamTypeId;
+                var periodicityId = (int) scannedText.PeriodicityId;
+
                 // set division first
                 sessionViewModel.DivisionId = (int) scannedText.DivisionId;
 
                 // then customer
-                sessionViewModel.CustomerId = (int) scannedText.CustomerId;
+                sessionViewModel.CustomerId = customerId;
 
                 // set then location
                 if (scannedText.LocationId != null)
@@ -69,10 +75,10 @@ namespace Selvenor.Smartscan.ViewModels
                 // po
                 sessionViewModel.PoNumber = scannedText.PoNo;
                 // set inspection type
-                sessionViewModel.InspectionTypeId = (int) scannedText.ExamTypeId;
+                sessionViewModel.InspectionTypeId = examTypeId;
 
                 // Set periodicity
-                sessionViewModel.PeriodicityId = (int) scannedText.PeriodicityId;
+                sessionViewModel.PeriodicityId = periodicityId;
 
                 // The whole queue is replaced by this single item before certification opens.
                 dataManager.ClearQueue(SessionViewModel.User.ID);
@@ -81,8 +87,7 @@ namespace Selvenor.Smartscan.ViewModels
             }
             catch (Exception)
             {
-                // The error is shown without logging. Session fields already set before the
-                // failure keep their new values.
+                // The error is shown without logging.
                 ShowErrorMessage();
             }
         }

@@ -63,9 +63,11 @@ namespace Selvenor.Smartscan.Droid.Services
 
             var result = default(User);
 
+            // Waits for the answer. A network or server error, however soon it comes, is thrown as
+            // itself (a WebException), not wrapped, for the caller's handling.
+            t.GetAwaiter().GetResult();
             if (!t.IsFaulted && !t.IsCanceled)
             {
-                t.Wait();
                 result = t.Result;
                 if (result != null &&
                     !result.UserName.Equals("Internal Server Error", StringComparison.OrdinalIgnoreCase) &&

@@ -21,7 +21,8 @@ namespace Selvenor.Smartscan.Droid.Services
 
                 var scanPage = new ZXing.Net.Mobile.Forms.ZXingScannerPage(customOverlay: overlayView);
 
-                return await App.Current.MainPage.Navigation.PushModalAsync(scanPage).ContinueWith(async (t) =>
+                // Modal navigation runs on the UI thread, as callers may scan from a worker thread.
+                return await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() => App.Current.MainPage.Navigation.PushModalAsync(scanPage)).ContinueWith(async (t) =>
                 {
                     ZXing.Result barcodeReader = default(ZXing.Result);
 
@@ -41,10 +42,14 @@ namespace Selvenor.Smartscan.Droid.Services
                             {
                                 completeEvent.WaitOne();
 
-                                // Pop the page and show the result
-                                App.Current.MainPage.Navigation.PopModalAsync(false);
+                                // Pop the page (on the UI thread) and show the result
+                                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.Current.MainPage.Navigation.PopModalAsync(false));
                                 return barcodeReader.Text;
                             }
+
+                            // The page was closed (Back) without a scan: no barcode.
+                            if (scanPage.Parent == null)
+                                return null;
                         }
                     },
                      System.Threading.CancellationToken.None,

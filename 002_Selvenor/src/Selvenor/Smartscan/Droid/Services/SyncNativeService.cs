@@ -21,6 +21,11 @@ namespace Selvenor.Smartscan.Droid.Services
 
         public override StartCommandResult OnStartCommand(Android.Content.Intent intent, StartCommandFlags flags, int startId)
         {
+            // A sticky restart after the process died brings no intent, so no credentials: nothing
+            // to sync.
+            if (intent == null)
+                return StartCommandResult.NotSticky;
+
             // Create a new token source for this sync execution
             cts = new System.Threading.CancellationTokenSource();
             var syncService = Xamarin.Forms.DependencyService.Get<ISyncService>();
@@ -35,7 +40,7 @@ namespace Selvenor.Smartscan.Droid.Services
                 {
                     await syncService.SyncAsync(username, password, tenantId);
                 }
-                catch (Android.OS.OperationCanceledException)
+                catch (System.OperationCanceledException)
                 {
                 }
                 finally
