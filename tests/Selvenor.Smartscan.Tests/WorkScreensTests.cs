@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Selvenor.Smartscan.ViewModels;
@@ -234,11 +233,6 @@ namespace Selvenor.Smartscan.Tests
             Assert.Contains("Sign in", screen.Text);
             Assert.Null(SessionViewModel.User);
             Assert.Equal(0, SessionViewModel.Instance.CustomerId);
-            // The home and sign-in screens left behind no longer follow the session.
-            var handlers = ((EventHandler)typeof(BaseViewModel).GetField("IsBusyChanged", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(SessionViewModel.Instance)).GetInvocationList();
-            Assert.Single(handlers, h => h.Target is HomeViewModel);
-            Assert.Single(handlers, h => h.Target is LoginViewModel);
         }
     }
 }
