@@ -317,7 +317,7 @@ namespace Selvenor.Smartscan.ViewModels
             // On the main page, the queue page becomes the side menu. On phones, picking an entry
             // closes it.
             mp.Master = queuePage;
-            queuePage.AddMenuListViewItemSelectedEvenHandler((s, e) =>
+            queuePage.AddMenuListViewItemSelectedEventHandler((s, e) =>
             {
               if (Device.Idiom == TargetIdiom.Phone) mp.IsPresented = false;
             });

@@ -154,7 +154,7 @@ namespace Selvenor.Smartscan.ViewModels
                     // The master menu is swapped for the certify queue list. On phones, picking an
                     // entry closes the flyout.
                     mainPage.Master = queuePage;
-                    queuePage.AddMenuListViewItemSelectedEvenHandler((s, e) =>
+                    queuePage.AddMenuListViewItemSelectedEventHandler((s, e) =>
                     {
                         if (Device.Idiom == TargetIdiom.Phone)
                         {

@@ -24,7 +24,7 @@ namespace Selvenor.Smartscan.Ui.Views
         /// The handler is added on every call and never removed, so calling this twice runs it
         /// twice for each selection.
         /// </summary>
-        public void AddMenuListViewItemSelectedEvenHandler(EventHandler<SelectedItemChangedEventArgs> handler)
+        public void AddMenuListViewItemSelectedEventHandler(EventHandler<SelectedItemChangedEventArgs> handler)
         {
             queueList.ItemSelected += handler;
         }
