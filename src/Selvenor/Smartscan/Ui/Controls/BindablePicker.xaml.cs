@@ -140,15 +140,14 @@ namespace Selvenor.Smartscan.Ui.Controls
                 return;
             }
 
-            var obj = this.ItemsSource[this.SelectedIndex];
-            var selectedValue = ValueField == null ? null : obj.GetType().GetTypeInfo().GetDeclaredProperty(this.ValueField).GetValue(obj, null);
+            var selectedItem = this.ItemsSource[this.SelectedIndex];
+            var selectedValue = ValueField == null ? null : selectedItem.GetType().GetTypeInfo().GetDeclaredProperty(this.ValueField).GetValue(selectedItem, null);
             SelectedValue = selectedValue;
         }
 
         private static void OnSelectedValueChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
             var picker = (BindablePicker)bindable;
-            var oldItem = picker.FindItemByValue(oldvalue);
             var item = picker.FindItemByValue(newvalue);
 
             // Stops the loop: setting SelectedItem raises SelectedIndexChanged, which writes

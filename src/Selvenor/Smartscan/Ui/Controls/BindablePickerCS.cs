@@ -92,10 +92,10 @@ namespace Selvenor.Smartscan.Ui.Controls
                 return;
             }
 
-            var obj = this.ItemsSource[this.SelectedIndex];
+            var selectedItem = this.ItemsSource[this.SelectedIndex];
             // Throws if ValueField names no property declared on the selected item's type.
-            var item = ValueField == null ? null : obj.GetType().GetTypeInfo().GetDeclaredProperty(this.ValueField).GetValue(obj, null);
-            SelectedValue = item;
+            var selectedValue = ValueField == null ? null : selectedItem.GetType().GetTypeInfo().GetDeclaredProperty(this.ValueField).GetValue(selectedItem, null);
+            SelectedValue = selectedValue;
         }
 
         private static void OnSelectedValueChanged(BindableObject bindable, object oldvalue, object newvalue)

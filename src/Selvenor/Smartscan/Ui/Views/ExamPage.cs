@@ -171,12 +171,12 @@ namespace Selvenor.Smartscan.Ui.Views
 
 				grid.Children.Add (label);
 
-				View children = QuestionViewFactory.Make (dto);
+				View answerView = QuestionViewFactory.Make (dto);
 		
-				Grid.SetRow (children, row);
-				Grid.SetColumn (children, 1);
+				Grid.SetRow (answerView, row);
+				Grid.SetColumn (answerView, 1);
 
-				grid.Children.Add (children);
+				grid.Children.Add (answerView);
 
 				View notesView = QuestionViewFactory.AppendNotesView (dto);
 

@@ -10,7 +10,7 @@ namespace Selvenor.Smartscan.Ui.Views
 			InitializeComponent ();
 
 			if (Device.RuntimePlatform == Device.UWP && Device.Idiom == TargetIdiom.Desktop) {
-				var saveButton = new ToolbarItem () {
+				var cancelItem = new ToolbarItem () {
 					Text = "Cancel",					
 					Icon = App.OnPlatform<FileImageSource> (
 						"cancel.png",
@@ -18,11 +18,11 @@ namespace Selvenor.Smartscan.Ui.Views
 						"Assets/cancel.png"),
 					Order = ToolbarItemOrder.Primary
 				};
-				saveButton.SetBinding (MenuItem.CommandProperty, "CancelCommand");
+				cancelItem.SetBinding (MenuItem.CommandProperty, "CancelCommand");
 
 				// Appended after the XAML Save and Save & New items, so Cancel sits last among the
 				// primary toolbar actions.
-				ToolbarItems.Add (saveButton);
+				ToolbarItems.Add (cancelItem);
 			}
 
 			// Set after the toolbar is built so the new CancelCommand binding resolves against

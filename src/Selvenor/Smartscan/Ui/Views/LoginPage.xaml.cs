@@ -16,10 +16,10 @@ namespace Selvenor.Smartscan.Ui.Views
         {
             InitializeComponent();
 
-            // IPlatformInfo must be registered per platform; an unregistered service makes pi null
+            // IPlatformInfo must be registered per platform; an unregistered service makes platformInfo null
             // here.
-            var pi = Xamarin.Forms.DependencyService.Get<IPlatformInfo>(DependencyFetchTarget.GlobalInstance);
-            versionLabel.Text = "V. " + pi.AppVersion;
+            var platformInfo = Xamarin.Forms.DependencyService.Get<IPlatformInfo>(DependencyFetchTarget.GlobalInstance);
+            versionLabel.Text = "V. " + platformInfo.AppVersion;
 
             BindingContext = viewModel;
         }
@@ -28,7 +28,7 @@ namespace Selvenor.Smartscan.Ui.Views
         /// Runs when Enter is pressed in the password field. Command comes from the LoginCommand
         /// binding, so BindingContext must be set first or this throws.
         /// </summary>
-        private void OnPasswordEntryTapped(object sender, EventArgs e)
+        private void OnPasswordEntryCompleted(object sender, EventArgs e)
         {
             LoginButton.Command.Execute(this);
         }

@@ -86,25 +86,25 @@ namespace Selvenor.Smartscan.Ui.Views
 
     static View MakeDatePickerView(object q)
     {
-      var datep = new DatePicker
+      var datePicker = new DatePicker
       {
         VerticalOptions = LayoutOptions.Center,
         MinimumWidthRequest = 120.0
       };
 
       // Dates are likewise kept as strings and converted both ways.
-      datep.SetBinding(DatePicker.DateProperty, "Answer", mode: BindingMode.TwoWay, converter: new StringToDateTimeConverter());
-      datep.BindingContext = q;
+      datePicker.SetBinding(DatePicker.DateProperty, "Answer", mode: BindingMode.TwoWay, converter: new StringToDateTimeConverter());
+      datePicker.BindingContext = q;
 
-      return datep;
+      return datePicker;
     }
 
     static View MakeSelectView(object q)
     {
-      var AnswerChoices = (string)q.GetType().GetRuntimeProperty("AnswerChoices").GetValue(q);
+      var answerChoices = (string)q.GetType().GetRuntimeProperty("AnswerChoices").GetValue(q);
       // Choices are one per line, split on CRLF only; LF-only text becomes a single choice. Empty
       // lines are kept as choices.
-      var choices = string.IsNullOrEmpty(AnswerChoices) ? new System.Collections.Generic.List<string>() : AnswerChoices.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+      var choices = string.IsNullOrEmpty(answerChoices) ? new System.Collections.Generic.List<string>() : answerChoices.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
       var picker = new Controls.BindablePicker
       {
         ItemsSource = choices,

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace Selvenor.Smartscan.Ui.Views
 {
     /// <summary>
-    /// Internal, because no access modifier is given.
+    /// Shows the web page at the given address.
     /// </summary>
     class WebsiteView : ContentPage
     {
@@ -12,12 +12,12 @@ namespace Selvenor.Smartscan.Ui.Views
             Title = title;
             var browser = new WebView();
             // site is loaded as given, without any check.
-            var htmlSource = new UrlWebViewSource
+            var urlSource = new UrlWebViewSource
             {
                 Url = site
             };
 
-            browser.Source = htmlSource;
+            browser.Source = urlSource;
             Content = browser;
         }
     }
