@@ -21,7 +21,7 @@ namespace Selvenor.Smartscan.Ui
         {
             InitializeComponent();
             // On UWP navigation is started in OnStart instead.
-            if (Xamarin.Forms.Device.RuntimePlatform != "UWP")
+            if (Xamarin.Forms.Device.RuntimePlatform != Device.UWP)
             {
                 this.InitNavigation();
             }
@@ -47,7 +47,7 @@ namespace Selvenor.Smartscan.Ui
         {
             base.OnStart();
             MessagingCenter.Send(this, MessageOnStart);
-            if (Xamarin.Forms.Device.RuntimePlatform == "UWP")
+            if (Xamarin.Forms.Device.RuntimePlatform == Device.UWP)
             {
                 // The other platforms started navigation in the constructor.
                 await this.InitNavigation();

@@ -39,7 +39,7 @@ namespace Selvenor.Smartscan.Ui.Controls
         {
             // CommandParameter doubles as the key ApplyState uses to find this button, so each
             // state value must be given to exactly one button.
-            var b = new Button
+            return new Button
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BorderRadius = 0,
@@ -50,8 +50,6 @@ namespace Selvenor.Smartscan.Ui.Controls
                 Command = new Command(ExecuteButtonCommand),
                 CommandParameter = value
             };
-
-            return b;
         }
 
 

@@ -10,7 +10,7 @@ namespace Selvenor.Smartscan.Ui.Views
             InitializeComponent();
 
             // Cancel is added only on UWP desktop; other platforms get no Cancel item.
-            if (Device.RuntimePlatform == "UWP" && Device.Idiom == TargetIdiom.Desktop)
+            if (Device.RuntimePlatform == Device.UWP && Device.Idiom == TargetIdiom.Desktop)
             {
                 var cancelBtn = new ToolbarItem()
                 {

@@ -26,11 +26,11 @@ namespace Selvenor.Smartscan.Ui.Views
             if (CurrentPage == ExamsTabPage)
             {
                 // Subscribers listen for this exact message name with AwaitingSyncPage as sender.
-                MessagingCenter.Send(this, "ExamsTabPageSelected");
+                MessagingCenter.Send(this, Messages.ExamsTabPageSelected);
             }
             else if (CurrentPage == ItemsTabPage)
             {
-                MessagingCenter.Send(this, "ItemsTabPageSelected");
+                MessagingCenter.Send(this, Messages.ItemsTabPageSelected);
             }
         }
     }

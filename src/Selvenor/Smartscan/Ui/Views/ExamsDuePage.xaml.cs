@@ -31,13 +31,13 @@ namespace Selvenor.Smartscan.Ui.Views
 				return;
 
 			if (CurrentPage == OverdueTabPage)
-				MessagingCenter.Send<ExamsDuePage> (this, "OverdueTabPageSelected");
+				MessagingCenter.Send<ExamsDuePage> (this, Messages.OverdueTabPageSelected);
 
 			if (CurrentPage == TodaydueTabPage)
-				MessagingCenter.Send<ExamsDuePage> (this, "TodaydueTabPageSelected");
+				MessagingCenter.Send<ExamsDuePage> (this, Messages.TodaydueTabPageSelected);
 
 			if (CurrentPage == SoondueTabPage)
-				MessagingCenter.Send<ExamsDuePage> (this, "SoondueTabPageSelected");
+				MessagingCenter.Send<ExamsDuePage> (this, Messages.SoondueTabPageSelected);
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace Selvenor.Smartscan.Ui.Views
 
             // Returning true consumes the press; subscribers to this message decide what happens
             // instead.
-            MessagingCenter.Send(this, "BackButtonPressed");
+            MessagingCenter.Send(this, Messages.BackButtonPressed);
             return true;
         }
 

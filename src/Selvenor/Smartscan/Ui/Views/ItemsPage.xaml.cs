@@ -16,7 +16,7 @@ namespace Selvenor.Smartscan.Ui.Views
 
 		protected override void OnAppearing()
 		{
-			MessagingCenter.Send<ItemsPage>(this, "ItemsPageAppearing");
+			MessagingCenter.Send<ItemsPage>(this, Messages.ItemsPageAppearing);
 		}
 
 		private void OnCurrentPageChanged(object sender, EventArgs e)
@@ -25,7 +25,7 @@ namespace Selvenor.Smartscan.Ui.Views
 			// trigger the message.
 			if (this.CurrentPage.GetType() == typeof(ItemsLookupPage))
 			{
-				MessagingCenter.Send<ItemsPage>(this, "ItemsLookupPageSelected");
+				MessagingCenter.Send<ItemsPage>(this, Messages.ItemsLookupPageSelected);
 			}
 		}
 	}

@@ -8,7 +8,7 @@ namespace Selvenor.Smartscan.Ui.Views {
 
 			// The cancel item exists only on UWP desktop; other platforms get just the two save
 			// items from the XAML, so cancel must be reachable otherwise there.
-			if (Device.RuntimePlatform == "UWP" && Device.Idiom == TargetIdiom.Desktop) {
+			if (Device.RuntimePlatform == Device.UWP && Device.Idiom == TargetIdiom.Desktop) {
 				// add cancel button
 				var cancelItem = new ToolbarItem {
 					Text = "Cancel",

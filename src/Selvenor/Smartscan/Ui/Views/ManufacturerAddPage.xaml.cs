@@ -12,7 +12,7 @@ namespace Selvenor.Smartscan.Ui.Views
 
             // Only UWP desktop gets a Cancel toolbar item; it binds to CancelCommand on the view
             // model.
-            if (Device.RuntimePlatform == "UWP" && Device.Idiom == TargetIdiom.Desktop)
+            if (Device.RuntimePlatform == Device.UWP && Device.Idiom == TargetIdiom.Desktop)
             {
                 // This is  workaround so that the Command is the proper data type
                 var menuItem = new ToolbarItem

@@ -123,7 +123,7 @@ namespace Selvenor.Smartscan.Ui.Views
     {
       var b = new Button
       {
-        Image = (FileImageSource)App.OnPlatform<string>(Android: "message.png", iOS: "message.png", WinPhone: "Assets/message.png")
+        Image = App.OnPlatform<string>(Android: "message.png", iOS: "message.png", WinPhone: "Assets/message.png")
       };
 
       b.HorizontalOptions = LayoutOptions.CenterAndExpand;
