@@ -6,7 +6,7 @@ namespace Selvenor.Smartscan.Models
     /// <summary>
     /// Tracks a document's local file paths and whether it has been uploaded.
     /// </summary>
-    public class LocalDocuent : BaseModel
+    public class LocalDocument : BaseModel
     {
         [PrimaryKey]
         public Guid DocumentID { get; set; }
