@@ -52,12 +52,12 @@ namespace Selvenor.Smartscan.Droid.Services
         {
             var mac = GetMAC();
 
-            var ms = DependencyService.Resolve<ISyncService>() as SyncService;
+            var syncService = DependencyService.Resolve<ISyncService>() as SyncService;
 
-            if (ms == null)
+            if (syncService == null)
                 throw new Exception();
 
-            var t = ms.GetRemoteDataAsync<User>($"Api/Security/PerformUserLogon?username={Uri.EscapeDataString(username ?? string.Empty)}&password={Uri.EscapeDataString(password ?? string.Empty)}&macAddress={Uri.EscapeDataString(mac ?? string.Empty)}");
+            var logonTask = syncService.GetRemoteDataAsync<User>($"Api/Security/PerformUserLogon?username={Uri.EscapeDataString(username ?? string.Empty)}&password={Uri.EscapeDataString(password ?? string.Empty)}&macAddress={Uri.EscapeDataString(mac ?? string.Empty)}");
 
             var appVersion = Helpers.Settings.AppVersionDisplay();
 
@@ -65,15 +65,15 @@ namespace Selvenor.Smartscan.Droid.Services
 
             // Waits for the answer. A network or server error, however soon it comes, is thrown as
             // itself (a WebException), not wrapped, for the caller's handling.
-            t.GetAwaiter().GetResult();
-            if (!t.IsFaulted && !t.IsCanceled)
+            logonTask.GetAwaiter().GetResult();
+            if (!logonTask.IsFaulted && !logonTask.IsCanceled)
             {
-                result = t.Result;
+                result = logonTask.Result;
                 if (result != null &&
                     !result.UserName.Equals("Internal Server Error", StringComparison.OrdinalIgnoreCase) &&
                     !result.UserName.Equals("anonymousUser", StringComparison.OrdinalIgnoreCase))
                 {
-                    Settings.AuthToken = Helpers.Crypto.Encrypt($"{username.ToLower()}|{mac.ToString().ToLower()}|{appVersion}", SiteDefs.Secret);
+                    Settings.AuthToken = Helpers.Crypto.Encrypt($"{username.ToLower()}|{mac.ToLower()}|{appVersion}", SiteDefs.Secret);
                 }
                 else
                 {

@@ -24,12 +24,12 @@ namespace Selvenor.Smartscan.Droid.Services
                 // Modal navigation runs on the UI thread, as callers may scan from a worker thread.
                 return await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() => App.Current.MainPage.Navigation.PushModalAsync(scanPage)).ContinueWith(async (t) =>
                 {
-                    ZXing.Result barcodeReader = default(ZXing.Result);
+                    ZXing.Result scanResult = default(ZXing.Result);
 
                     var completeEvent = new System.Threading.ManualResetEvent(false);
                     scanPage.OnScanResult += async (result) =>
                     {
-                        barcodeReader = result;
+                        scanResult = result;
                         completeEvent.Set();
                     };
 
@@ -38,13 +38,13 @@ namespace Selvenor.Smartscan.Droid.Services
                         while (true)
                         {
                             System.Threading.Thread.Sleep(500);
-                            if (barcodeReader != default(ZXing.Result))
+                            if (scanResult != default(ZXing.Result))
                             {
                                 completeEvent.WaitOne();
 
                                 // Pop the page (on the UI thread) and show the result
                                 Xamarin.Forms.Device.BeginInvokeOnMainThread(() => App.Current.MainPage.Navigation.PopModalAsync(false));
-                                return barcodeReader.Text;
+                                return scanResult.Text;
                             }
 
                             // The page was closed (Back) without a scan: no barcode.

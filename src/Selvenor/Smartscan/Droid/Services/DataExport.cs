@@ -10,7 +10,7 @@ namespace Selvenor.Smartscan.Droid.Services
     {
         public async Task<string> Process()
         {
-            string backupFilepath = await Task.Run(() => 
+            return await Task.Run(() => 
 			{
                 var backupFolderpath = Android.OS.Environment.ExternalStorageDirectory.Path;
 
@@ -21,17 +21,15 @@ namespace Selvenor.Smartscan.Droid.Services
 				
 				var nowTime = DateTimeOffset.UtcNow.ToString("yyyyMMdd_HHmmss", System.Globalization.CultureInfo.InvariantCulture);
 		
-				var dbName = "scdb.sqlite".Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-				var dbFilename = $"{dbName[0]}_{ViewModels.SessionViewModel.Tenant.Acronym}_{nowTime}.{dbName[1]}.bak";
+				var dbNameParts = ViewModels.SessionViewModel.DatabaseName.Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+				var dbFilename = $"{dbNameParts[0]}_{ViewModels.SessionViewModel.Tenant.Acronym}_{nowTime}.{dbNameParts[1]}.bak";
 				var dbBackupFilepath = Path.Combine(backupFolderpath, dbFilename);	
 				var docsFolderpath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-				var docsDbFilepath = Path.Combine(docsFolderpath, "scdb.sqlite");
+				var docsDbFilepath = Path.Combine(docsFolderpath, ViewModels.SessionViewModel.DatabaseName);
 				File.Copy(docsDbFilepath, dbBackupFilepath);
 
 				return dbBackupFilepath;
 			});
-
-            return backupFilepath;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Selvenor.Smartscan.Droid.Services
                 if(!string.IsNullOrWhiteSpace(hostFilename))
                     path = $"{hostPath}/{hostFilename}";
 
-                var metadata = await DropboxMgr.Client.Files.UploadAsync(
+                await DropboxMgr.Client.Files.UploadAsync(
                     path,
                     WriteMode.Overwrite.Instance,
                     body: new System.IO.MemoryStream(fileContents));

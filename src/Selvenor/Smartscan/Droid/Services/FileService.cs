@@ -42,8 +42,7 @@ namespace Selvenor.Smartscan.Droid.Services
             string path = GetFilePath(filename);
             using (StreamReader reader = File.OpenText(path))
             {
-                string text = await reader.ReadToEndAsync();
-                return text;
+                return await reader.ReadToEndAsync();
             }
         }
 

@@ -47,8 +47,8 @@ namespace Selvenor.Smartscan.Droid.Services
                 {
                     if (cts.IsCancellationRequested)
                     {
-                        var message = new System.OperationCanceledException("Sync operation canceled");
-                        MessagingCenter.Send((Selvenor.Smartscan.Services.SyncService)syncService, "SyncError", (Exception)message);
+                        var error = new System.OperationCanceledException("Sync operation canceled");
+                        MessagingCenter.Send((Selvenor.Smartscan.Services.SyncService)syncService, "SyncError", (Exception)error);
                     }
                 }
 
