@@ -69,7 +69,7 @@ namespace Selvenor.Smartscan
 
         void QueueItem(Guid itemId, int userId, int customerId);
 
-        bool InQueue(Guid guid, int userId);
+        bool InQueue(Guid itemId, int userId);
 
         void ClearQueue(int userId, int? customerId = null);
 

@@ -20,11 +20,11 @@ namespace Selvenor.Smartscan.Extensions
             await CopyToAsync(source, destinationFolder, destinationFilename, cancellationToken);
         }
 
-        public static async Task CopyToAsync(this IFile source, string destinationPath, string destinationFilename, CancellationToken cancellationToken = default(CancellationToken))
+        public static async Task CopyToAsync(this IFile source, string destinationFolderPath, string destinationFilename, CancellationToken cancellationToken = default(CancellationToken))
         {
             // If no folder exists at that path, it is created with its missing parents; a relative
             // path is taken under local storage.
-            var destFolder = (await FileSystem.Current.GetFolderFromPathAsync(destinationPath, cancellationToken)) ?? await FileSystem.Current.LocalStorage.CreateFolderAsync(destinationPath, CreationCollisionOption.OpenIfExists, cancellationToken);
+            var destFolder = (await FileSystem.Current.GetFolderFromPathAsync(destinationFolderPath, cancellationToken)) ?? await FileSystem.Current.LocalStorage.CreateFolderAsync(destinationFolderPath, CreationCollisionOption.OpenIfExists, cancellationToken);
 
             // A null filename keeps the source file's name.
             destinationFilename = destinationFilename ?? source.Name;

@@ -87,9 +87,9 @@ namespace Selvenor.Smartscan.Extensions
             // Parsed from text, as the index-based overload does unless it reads ticks.
             if (type == typeof(DateTimeOffset) || type == typeof(DateTimeOffset?)) { return (T)(object)DateTimeOffset.Parse(statement.GetText(name), CultureInfo.InvariantCulture); }
             // Only 1 reads as true.
-            if (type == typeof(bool) || type == typeof(bool?)) { return (T)(object)Convert.ToBoolean(statement.GetInteger(name) == 1); }
+            if (type == typeof(bool) || type == typeof(bool?)) { return (T)(object)(statement.GetInteger(name) == 1); }
             if (type == typeof(long) || type == typeof(long?)) { return (T)(object)statement.GetInteger(name); }
-            if (type == typeof(double) || type == typeof(double?)) { return (T)(object)Convert.ToDouble(statement.GetFloat(name)); }
+            if (type == typeof(double) || type == typeof(double?)) { return (T)(object)statement.GetFloat(name); }
             if (type == typeof(float) || type == typeof(float?)) { return (T)(object)Convert.ToSingle(statement.GetFloat(name)); }
             if (type == typeof(TimeSpan) || type == typeof(TimeSpan?)) { return (T)(object)new TimeSpan(statement.GetInteger(name)); }
             if (type.IsEnum) { return (T)Enum.ToObject(type, statement.GetInteger(name)); }

@@ -54,14 +54,12 @@ namespace Selvenor.Smartscan.Services
 
         public User GetUser(string username, bool active)
         {
-            var user = dataManager.GetUserByUsername(username, active);
-            return user;
+            return dataManager.GetUserByUsername(username, active);
         }
 
         public User GetUser(string username)
         {
-            var user = dataManager.GetUserByUsername(username);
-            return user;
+            return dataManager.GetUserByUsername(username);
         }
 
         public bool ValidateUser(string username, string password)

@@ -40,13 +40,11 @@ namespace Selvenor.Smartscan.Services
         /// </summary>
         public DataManager()
         {
-            var folderPath = string.Empty;
-
             // The database file sits in the app's personal folder and is resolved once per
             // instance.
-            DatabaseName = "scdb.sqlite";
+            DatabaseName = SessionViewModel.DatabaseName;
             
-           folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            var folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 
         databaseFullPath = Path.Combine(folderPath, DatabaseName);
     }
@@ -229,9 +227,10 @@ namespace Selvenor.Smartscan.Services
                                 AND u.IsActive = ?
                             LIMIT 1";
 
-            // The role IDs are fixed integers formatted into the SQL. The username and active flag
+            // The role IDs are formatted into the SQL. The username and active flag
             // stay bound parameters.
-            sql = string.Format(sql, 4, 8, 16, 128, 256, 512);
+            sql = string.Format(sql, Convert.ToInt32(UserRoleEnum.ThirdPartyTenantManager), Convert.ToInt32(UserRoleEnum.ThirdPartyTenantSupervisor), Convert.ToInt32(UserRoleEnum.ThirdPartyTenantFieldOperator),
+                Convert.ToInt32(UserRoleEnum.InHouseTenantManager), Convert.ToInt32(UserRoleEnum.InHouseTenantSupervisor), Convert.ToInt32(UserRoleEnum.InHouseTenantFieldOperator));
             
             var items = ExecuteQuery<User>(sql, username, active);
             return items.FirstOrDefault();
@@ -251,7 +250,8 @@ namespace Selvenor.Smartscan.Services
                                 AND u.UserName = ?
                             LIMIT 1";
 
-            sql = string.Format(sql, 4, 8, 16, 128, 256, 512);
+            sql = string.Format(sql, Convert.ToInt32(UserRoleEnum.ThirdPartyTenantManager), Convert.ToInt32(UserRoleEnum.ThirdPartyTenantSupervisor), Convert.ToInt32(UserRoleEnum.ThirdPartyTenantFieldOperator),
+                Convert.ToInt32(UserRoleEnum.InHouseTenantManager), Convert.ToInt32(UserRoleEnum.InHouseTenantSupervisor), Convert.ToInt32(UserRoleEnum.InHouseTenantFieldOperator));
 
             var items = ExecuteQuery<User>(sql, username);
             return items.FirstOrDefault();
@@ -316,9 +316,9 @@ namespace Selvenor.Smartscan.Services
         /// <returns>The sub locations list.</returns>
         public IList<SelectOption<Guid>> GetSubLocationsList(Guid locationId, int customerId)
         {
-            // Type 2 marks sub-locations, matching the view definition above.
+            // The sub-location type, matching the view definition above.
             var SQL = @"SELECT ID as Value, Name as Text FROM Location WHERE ParentID = ? AND CustomerID = ? AND Type = {0}";
-            SQL = string.Format(SQL, 2);
+            SQL = string.Format(SQL, Convert.ToInt32(LocationTypeEnum.SubLocation));
             var items = ExecuteQuery<SelectOption<Guid>>(SQL, locationId, customerId);
             return items.ToList();
         }
@@ -1260,7 +1260,7 @@ namespace Selvenor.Smartscan.Services
             var SQL = @"SELECT * FROM Company WHERE (Role = {0} OR Role = {1}) AND ID = ?";
             // Only companies whose Role is one of these two values count as tenants. Any other ID
             // yields null.
-            SQL = string.Format(SQL, 2, 8);
+            SQL = string.Format(SQL, Convert.ToInt32(CompanyRoleEnum.ThirdPartyTenant), Convert.ToInt32(CompanyRoleEnum.InHouseTenant));
 
             var items = ExecuteQuery<Company>(SQL, tenantId);
             return items.FirstOrDefault();
@@ -1478,8 +1478,8 @@ namespace Selvenor.Smartscan.Services
         {
             // Both lookups open their own connections and read committed data. They run before any
             // write in this method, so they see the state as it was before this approval.
-            var typedCertInEs = GetTypedCertByItemId(exam.ItemID, exam.TypeID);
-            var certInEs = GetCertByItemId(exam.ItemID);
+            var existingTypedCert = GetTypedCertByItemId(exam.ItemID, exam.TypeID);
+            var existingCert = GetCertByItemId(exam.ItemID);
 
             // The valid period copies the test dates, and the start dates compared below depend on
             // it.
@@ -1492,7 +1492,7 @@ namespace Selvenor.Smartscan.Services
             exam.ApproverID = exam.ExaminerID;
 
             // if there are no approved exams at all this is a simple case of inserting it in the CurrentInspection table
-            if (certInEs == null)
+            if (existingCert == null)
             {
                 exam.IsCurrentCert = true;
                 exam.IsCurrentTypedCert = true;
@@ -1505,16 +1505,16 @@ namespace Selvenor.Smartscan.Services
             // if there are existing approved exams but there is no approved exam matching the exam type id
             // then this is the first exam of this type; if the period start date is newer then this becomes the
             // current approval; otherwise it simply becomes a past/previous exam type
-            if (typedCertInEs == null)
+            if (existingTypedCert == null)
             {
                 exam.IsCurrentTypedCert = true;
                 exam.IsOngoing = false;
                 // On this branch the old overall certificate is only flagged as not current. It is
                 // not archived, because it still stands as the current certificate of its own
                 // type.
-                if (exam.ValidPeriodStartOn >= certInEs.ValidPeriodStartOn)
+                if (exam.ValidPeriodStartOn >= existingCert.ValidPeriodStartOn)
                 {
-                    this.UpdateUnsetCurrentCert(certInEs.ID, conn);
+                    this.UpdateUnsetCurrentCert(existingCert.ID, conn);
                     exam.IsCurrentCert = true;
                     this.UpdateItemLocation(exam.ItemID, exam.LocationID, conn);
                 }
@@ -1523,7 +1523,7 @@ namespace Selvenor.Smartscan.Services
             }
 
             // if the exam we're approving is older than either of the approved exams; simply archive it
-            if (typedCertInEs.ValidPeriodStartOn >= exam.ValidPeriodStartOn)
+            if (existingTypedCert.ValidPeriodStartOn >= exam.ValidPeriodStartOn)
             {
                 this.Archive(exam, conn);
                 return;
@@ -1533,15 +1533,15 @@ namespace Selvenor.Smartscan.Services
             // the older approved exam, and insert the newest exam and set it as current for its type
             exam.IsCurrentTypedCert = true;
             exam.IsOngoing = false;
-            this.UpdateUnsetCurrentTypedCert(typedCertInEs.ID, conn);
+            this.UpdateUnsetCurrentTypedCert(existingTypedCert.ID, conn);
 
             // The overall flag moves only when the new start is on or after the overall
             // certificate's start. Otherwise another type's certificate stays the item's overall
             // current certificate.
-            if (exam.ValidPeriodStartOn >= certInEs.ValidPeriodStartOn)
+            if (exam.ValidPeriodStartOn >= existingCert.ValidPeriodStartOn)
             {
                 // set the newest exam as the current asset approval exam
-                this.UpdateUnsetCurrentCert(certInEs.ID, conn);
+                this.UpdateUnsetCurrentCert(existingCert.ID, conn);
                 exam.IsCurrentCert = true;
                 this.UpdateItemLocation(exam.ItemID, exam.LocationID, conn);
             }
@@ -1550,7 +1550,7 @@ namespace Selvenor.Smartscan.Services
             // This archive runs after the insert and reads the old exam back by ID. The old row
             // must still be in CurrentInspection at this point. Archive then deletes it together
             // with its answers.
-            this.Archive(typedCertInEs.ID, conn);
+            this.Archive(existingTypedCert.ID, conn);
         }
 
         private void UpdateUnsetCurrentCert(Guid examId, SQLiteConnection conn)
@@ -1586,8 +1586,8 @@ namespace Selvenor.Smartscan.Services
             // The old exam is loaded with its question answers so they are copied to the history
             // tables before DeleteExam removes them.
             var exam = GetExam(examId, true);
-            var examHist = exam.ToCurrentInspection();
-            this.Archive(examHist, conn);
+            var currentExam = exam.ToCurrentInspection();
+            this.Archive(currentExam, conn);
             this.DeleteExam(examId, conn);
         }
 
@@ -1721,17 +1721,17 @@ namespace Selvenor.Smartscan.Services
         {
             using (var conn = GetConnection())
             {
-                var item = ExecuteQuery<InspectionDto>(@"SELECT * FROM CurrentInspection WHERE ID = ?", conn, id).FirstOrDefault();
+                var exam = ExecuteQuery<InspectionDto>(@"SELECT * FROM CurrentInspection WHERE ID = ?", conn, id).FirstOrDefault();
 
                 // Question answers are loaded only on request and on the same connection. A
                 // missing exam returns null.
-                if (!includeQuestions || item == null)
-                    return item;
+                if (!includeQuestions || exam == null)
+                    return exam;
 
-                item.QuestionAnswerDtos = GetExamQuestionAnswers(id, conn);
-                item.DefectQuestionAnswerDtos = GetDefectExamQuestionAnswers(id, conn);
+                exam.QuestionAnswerDtos = GetExamQuestionAnswers(id, conn);
+                exam.DefectQuestionAnswerDtos = GetDefectExamQuestionAnswers(id, conn);
 
-                return item;
+                return exam;
             }
         }
 
@@ -1741,15 +1741,15 @@ namespace Selvenor.Smartscan.Services
             {
                 // IsCurrentCert marks at most one row per item, so FirstOrDefault yields that row
                 // or null.
-                var item = ExecuteQuery<InspectionDto>(@"SELECT * FROM CurrentInspection WHERE IsCurrentCert = 1 AND ItemID = ?", conn, itemId).FirstOrDefault();
+                var exam = ExecuteQuery<InspectionDto>(@"SELECT * FROM CurrentInspection WHERE IsCurrentCert = 1 AND ItemID = ?", conn, itemId).FirstOrDefault();
 
-                if (!includeQuestions || item == null)
-                    return item;
+                if (!includeQuestions || exam == null)
+                    return exam;
 
-                item.QuestionAnswerDtos = GetExamQuestionAnswers(item.ID, conn);
-                item.DefectQuestionAnswerDtos = GetDefectExamQuestionAnswers(item.ID, conn);
+                exam.QuestionAnswerDtos = GetExamQuestionAnswers(exam.ID, conn);
+                exam.DefectQuestionAnswerDtos = GetDefectExamQuestionAnswers(exam.ID, conn);
 
-                return item;
+                return exam;
             }
         }
 
@@ -1758,16 +1758,16 @@ namespace Selvenor.Smartscan.Services
             using (var conn = GetConnection())
             {
                 // At most one current typed certificate exists per item and exam type.
-                var item = ExecuteQuery<InspectionDto>(@"SELECT * FROM CurrentInspection WHERE IsCurrentTypedCert = 1 AND ItemID = ? AND TypeID = ?", 
+                var exam = ExecuteQuery<InspectionDto>(@"SELECT * FROM CurrentInspection WHERE IsCurrentTypedCert = 1 AND ItemID = ? AND TypeID = ?", 
                     conn, itemId, examTypeId).FirstOrDefault();
 
-                if (!includeQuestions || item == null)
-                    return item;
+                if (!includeQuestions || exam == null)
+                    return exam;
 
-                item.QuestionAnswerDtos = GetExamQuestionAnswers(item.ID, conn);
-                item.DefectQuestionAnswerDtos = GetDefectExamQuestionAnswers(item.ID, conn);
+                exam.QuestionAnswerDtos = GetExamQuestionAnswers(exam.ID, conn);
+                exam.DefectQuestionAnswerDtos = GetDefectExamQuestionAnswers(exam.ID, conn);
 
-                return item;
+                return exam;
             }
         }
 
@@ -1813,38 +1813,32 @@ namespace Selvenor.Smartscan.Services
 
         public Assignee GetAssignee(Guid id)
         {
-            var item = ExecuteQuery<Assignee>(@"SELECT * FROM Assignee WHERE ID = ?", id).FirstOrDefault();
-            return item;
+            return ExecuteQuery<Assignee>(@"SELECT * FROM Assignee WHERE ID = ?", id).FirstOrDefault();
         }
 
         public Status GetStatus(int id)
         {
-            var item = ExecuteQuery<Status>(@"SELECT * FROM Status WHERE ID = ?", id).FirstOrDefault();
-            return item;
+            return ExecuteQuery<Status>(@"SELECT * FROM Status WHERE ID = ?", id).FirstOrDefault();
         }
 
         public Group GetGroup(Guid id)
         {
-            var item = ExecuteQuery<Group>(@"SELECT * FROM [Group] WHERE ID = ?", id).FirstOrDefault();
-            return item;
+            return ExecuteQuery<Group>(@"SELECT * FROM [Group] WHERE ID = ?", id).FirstOrDefault();
         }
 
         public Location GetLocation(Guid id)
         {
-            var item = ExecuteQuery<Location>(@"SELECT * FROM Location WHERE ID = ?", id).FirstOrDefault();
-            return item;
+            return ExecuteQuery<Location>(@"SELECT * FROM Location WHERE ID = ?", id).FirstOrDefault();
         }
 
         public InspectionType GetInspectionType(int id)
         {
-            var item = ExecuteQuery<InspectionType>(@"SELECT * FROM InspectionType WHERE ID = ?", id).FirstOrDefault();
-            return item;
+            return ExecuteQuery<InspectionType>(@"SELECT * FROM InspectionType WHERE ID = ?", id).FirstOrDefault();
         }
 
         public Periodicity GetPeriodicity(int id)
         {
-            var item = ExecuteQuery<Periodicity>(@"SELECT * FROM Periodicity WHERE ID = ?", id).FirstOrDefault();
-            return item;
+            return ExecuteQuery<Periodicity>(@"SELECT * FROM Periodicity WHERE ID = ?", id).FirstOrDefault();
         }
 
         public IList<SelectOption<int>> GetCountriesList()

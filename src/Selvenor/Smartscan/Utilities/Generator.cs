@@ -14,8 +14,7 @@ namespace Selvenor.Smartscan.Utilities
             // Ticks / 10 gives microseconds; the modulo keeps the last 9 digits, so at most six
             // base-32 characters are produced.
             long ticks = DateTime.Now.Ticks / 10 % 1000000000;
-            var result = ConvertFromBase10(ticks,32, "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ"); 
-            return result;
+            return ConvertFromBase10(ticks,32, "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ");
         }
 
         private static string ConvertFromBase10(long value, int toBase, string characters)
