@@ -509,12 +509,12 @@ namespace Selvenor.Smartscan.ViewModels
                 if (previousExam != null)
                 {
                     // The Join assigns the previous answers into the matching question objects in
-                    // allQuestions; the lists it returns are not used after this.
-                    var previousQuestions = previousExam.QuestionAnswers.Join(allQuestions,
+                    // allQuestions; ToList runs it, and the lists it returns are dropped.
+                    previousExam.QuestionAnswers.Join(allQuestions,
                         p => p.QuestionID, q => q.QuestionID, (p, q) => { q.Answer = p.Answer; return q; })
                         .ToList();
 
-                    var previousDefectQuestions = previousExam.DefectQuestionAnswers.Join(allQuestions,
+                    previousExam.DefectQuestionAnswers.Join(allQuestions,
                         p => p.QuestionID, q => q.QuestionID, (p, q) => { q.Answer = p.Answer; return q; })
                         .ToList();
                 }

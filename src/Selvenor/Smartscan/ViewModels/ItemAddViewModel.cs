@@ -352,7 +352,6 @@ namespace Selvenor.Smartscan.ViewModels
             }
         }
 
-#pragma warning disable 1998
         private async Task ExecuteAddGroupCommand()
         {
             try
@@ -428,7 +427,6 @@ namespace Selvenor.Smartscan.ViewModels
                 ShowErrorMessage();
             }
         }
-#pragma warning restore 1998
 
         private async Task ExecuteGenerateORCertNoCommand()
         {
@@ -520,7 +518,7 @@ namespace Selvenor.Smartscan.ViewModels
                 : SubGroupId != Guid.Empty ? SubGroupId : GroupId;
             // When no sub-location is chosen, the location itself is stored as LocationID. So only
             // one location level is saved.
-            var subLocationId = SubLocationId != Guid.Empty ? SubLocationId : LocationId;
+            var locationId = SubLocationId != Guid.Empty ? SubLocationId : LocationId;
 
             var item = new Item
             {
@@ -533,7 +531,7 @@ namespace Selvenor.Smartscan.ViewModels
                 IsFixed = IsFixed,
                 GroupID = groupId,
                 AssigneeID = AssigneeId != Guid.Empty ? AssigneeId : null as Guid?,
-                LocationID = subLocationId,
+                LocationID = locationId,
                 ManufacturerID = ManufacturerId != Guid.Empty ? ManufacturerId : null as Guid?,
                 CustomerID = customerId,
                 DivisionID = divisionId,
@@ -691,16 +689,16 @@ namespace Selvenor.Smartscan.ViewModels
         /// The new option is added to the list and selected at once. For groups, subgroups and
         /// descriptions, that selection also runs the cascade below it.
         /// </summary>
-        private void OnAssigneeAdded(BaseViewModel vm, SelectOption<Guid> ass)
+        private void OnAssigneeAdded(BaseViewModel vm, SelectOption<Guid> newAssignee)
         {
-            AssigneesList.Insert(ass);
-            Assignee = ass;
+            AssigneesList.Insert(newAssignee);
+            Assignee = newAssignee;
         }
 
-        private void OnManufacturerAdded(BaseViewModel vm, SelectOption<Guid> manuf)
+        private void OnManufacturerAdded(BaseViewModel vm, SelectOption<Guid> newManufacturer)
         {
-            ManufacturersList.Insert(manuf);
-            Manufacturer = manuf;
+            ManufacturersList.Insert(newManufacturer);
+            Manufacturer = newManufacturer;
         }
 
         private void OnGroupAdded(BaseViewModel vm, SelectOption<Guid> newGroup)
@@ -715,10 +713,10 @@ namespace Selvenor.Smartscan.ViewModels
             SubGroup = newSubGroup;
         }
 
-        private void OnDescriptionAdded(BaseViewModel vm, SelectOption<Guid> desc)
+        private void OnDescriptionAdded(BaseViewModel vm, SelectOption<Guid> newDescription)
         {
-            DescriptionsList.Insert(desc);
-            Description = desc;
+            DescriptionsList.Insert(newDescription);
+            Description = newDescription;
         }
     }
 }

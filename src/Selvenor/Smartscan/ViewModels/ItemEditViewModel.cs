@@ -861,15 +861,15 @@ namespace Selvenor.Smartscan.ViewModels
         /// An added option is inserted and then selected. For groups and sub-groups, selecting the
         /// new option also starts the dependent list cascade.
         /// </summary>
-        private void OnAssigneeAdded(BaseViewModel vm, SelectOption<Guid> ass)
+        private void OnAssigneeAdded(BaseViewModel vm, SelectOption<Guid> newAssignee)
         {
-            AssigneesList.Insert(ass);
-            Assignee = ass;
+            AssigneesList.Insert(newAssignee);
+            Assignee = newAssignee;
         }
-        private void OnManufacturerAdded(BaseViewModel vm, SelectOption<Guid> manuf)
+        private void OnManufacturerAdded(BaseViewModel vm, SelectOption<Guid> newManufacturer)
         {
-            ManufacturersList.Insert(manuf);
-            Manufacturer = manuf;
+            ManufacturersList.Insert(newManufacturer);
+            Manufacturer = newManufacturer;
         }
 
         private void OnGroupAdded(BaseViewModel vm, SelectOption<Guid> newGroup)
@@ -884,10 +884,10 @@ namespace Selvenor.Smartscan.ViewModels
             SubGroup = newSubGroup;
         }
 
-        private void OnDescriptionAdded(BaseViewModel vm, SelectOption<Guid> desc)
+        private void OnDescriptionAdded(BaseViewModel vm, SelectOption<Guid> newDescription)
         {
-            DescriptionsList.Insert(desc);
-            Description = desc;
+            DescriptionsList.Insert(newDescription);
+            Description = newDescription;
         }
     }
 }

@@ -55,9 +55,9 @@ namespace Selvenor.Smartscan.ViewModels
       MessagingCenter.Subscribe<BaseViewModel, Guid>(this, "ItemAdded",
         (BaseViewModel mv, Guid itemId) => OnQueueItem(itemId));
       MessagingCenter.Subscribe<ItemsPage>(this, "ItemsLookupPageSelected",
-        (ItemsPage scanPage) => OnItemsLookupPageSelected());
+        (ItemsPage itemsPage) => OnItemsLookupPageSelected());
       MessagingCenter.Subscribe<ItemsPage>(this, "ItemsPageAppearing",
-        (ItemsPage scanPage) => OnItemsPageAppearing());
+        (ItemsPage itemsPage) => OnItemsPageAppearing());
       // Loading more stays off until a search or a lookup has filled a first page.
       CanLoadMoreSearch = false;
       CanLoadMoreLookup = false;
