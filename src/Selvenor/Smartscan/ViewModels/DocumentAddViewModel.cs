@@ -186,7 +186,7 @@ namespace Selvenor.Smartscan.ViewModels
 
                 // All attachments are copied into one "scdocs" folder keyed by file name; a file
                 // there is only used as it is when it is the media file itself (a capture).
-                var scDocsFolder = await FileSystem.Current.LocalStorage.CreateFolderAsync("scdocs", CreationCollisionOption.OpenIfExists);
+                var scDocsFolder = await FileSystem.Current.LocalStorage.CreateFolderAsync(SessionViewModel.DocsFolderName, CreationCollisionOption.OpenIfExists);
                 var existsResult = await scDocsFolder.CheckExistsAsync(localDoc.FileName);
                 // A different file of that name is kept as it is and not overwritten; this one is
                 // copied under the document's ID instead.
@@ -219,7 +219,7 @@ namespace Selvenor.Smartscan.ViewModels
                 this.mediaPicture.Dispose();
                 // These replace the values set in the initializer, so the message always points at
                 // the copy in scdocs rather than the picker's original location.
-                localDoc.Path = System.IO.Path.Combine("scdocs", localDoc.FileName);
+                localDoc.Path = System.IO.Path.Combine(SessionViewModel.DocsFolderName, localDoc.FileName);
                 localDoc.FullPath = System.IO.Path.Combine(FileSystem.Current.LocalStorage.Path, localDoc.Path);
                 // Cleared so consumers do not fall back to the gallery location once the file
                 // lives in scdocs.

@@ -21,7 +21,7 @@ namespace Selvenor.Smartscan.ViewModels
         readonly FolderTargetEnum folderTarget;
         readonly SessionViewModel sessionViewModel;
         IList<DocumentDto> documentsList;
-        Command makeVideoCommand;
+        Command recordVideoCommand;
         Command pickPictureCommand;
         Command pickVideoCommand;
         DocumentDto selectedItem;
@@ -164,8 +164,8 @@ namespace Selvenor.Smartscan.ViewModels
         /// <summary>
         ///     Command handling taking a video.
         /// </summary>
-        public Command RecordVideoCommand => this.makeVideoCommand
-                                             ?? (this.makeVideoCommand = new Command(async () => await this.ExecuteRecordVideoCommand()));
+        public Command RecordVideoCommand => this.recordVideoCommand
+                                             ?? (this.recordVideoCommand = new Command(async () => await this.ExecuteRecordVideoCommand()));
 
         /// <summary>
         /// Initialize must finish before the capability flags are read. A cancelled capture returns
@@ -184,8 +184,8 @@ namespace Selvenor.Smartscan.ViewModels
             {
                 var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
-                    Directory = "scdocs",
-                    Name = $"{Guid.NewGuid()}.{"jpg"}"
+                    Directory = SessionViewModel.DocsFolderName,
+                    Name = $"{Guid.NewGuid()}.{SessionViewModel.PictureExt}"
                 });
 
                 if (file == null)
@@ -273,8 +273,8 @@ namespace Selvenor.Smartscan.ViewModels
             {
                 var file = await CrossMedia.Current.TakeVideoAsync(new StoreVideoOptions
                 {
-                    Directory = "scdocs",
-                    Name = $"{Guid.NewGuid()}.{"mp4"}"
+                    Directory = SessionViewModel.DocsFolderName,
+                    Name = $"{Guid.NewGuid()}.mp4"
                 });
 
                 if (file == null)

@@ -161,7 +161,7 @@ namespace Selvenor.Smartscan.ViewModels
         private Group ToModel()
         {
             // A plain group never keeps a parent, even if ParentId was supplied.
-            var group = new Group
+            return new Group
             {
                 ID = Guid.NewGuid(),
                 Name = Name,
@@ -170,8 +170,6 @@ namespace Selvenor.Smartscan.ViewModels
                 ParentID = type == GroupTypeEnum.Description || type == GroupTypeEnum.SubGroup ? ParentId : null,
                 TenantID = SessionViewModel.Tenant.ID
             };
-
-            return group;
         }
     }
 }

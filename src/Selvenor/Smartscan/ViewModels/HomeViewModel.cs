@@ -102,9 +102,9 @@ namespace Selvenor.Smartscan.ViewModels
             // Removing the handler of the home screen made before this one keeps exactly one
             // subscription on the shared session, and lets the old one be freed.
             if (current != null)
-                sessionViewModel.IsBusyChanged -= current.OnMainViewModelIsBusyChanged;
+                sessionViewModel.IsBusyChanged -= current.OnSessionIsBusyChanged;
             current = this;
-            sessionViewModel.IsBusyChanged += OnMainViewModelIsBusyChanged;
+            sessionViewModel.IsBusyChanged += OnSessionIsBusyChanged;
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Selvenor.Smartscan.ViewModels
             get { return sessionViewModel.IsThirdParty; }
         }
 
-        private void OnMainViewModelIsBusyChanged(object sender, EventArgs e)
+        private void OnSessionIsBusyChanged(object sender, EventArgs e)
         {
             IsBusy = sessionViewModel.IsBusy;
         }
@@ -551,10 +551,10 @@ namespace Selvenor.Smartscan.ViewModels
         /// Raised by the add-assignee page. The new entry is inserted and then selected, which also
         /// writes its id to the session.
         /// </summary>
-        private void OnAssigneeAdded(BaseViewModel vm, SelectOption<Guid> ass)
+        private void OnAssigneeAdded(BaseViewModel vm, SelectOption<Guid> newAssignee)
         {
-            AssigneesList.Insert(ass);
-            Assignee = ass;
+            AssigneesList.Insert(newAssignee);
+            Assignee = newAssignee;
         }
 
         /// <summary>

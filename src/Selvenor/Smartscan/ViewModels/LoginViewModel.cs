@@ -37,9 +37,9 @@ namespace Selvenor.Smartscan.ViewModels
             // Detaching the sign-in screen made before this one keeps one handler on the shared
             // session when this view model is created again, and lets the old one be freed.
             if (current != null)
-                sessionViewModel.IsBusyChanged -= current.OnMainViewModelIsBusyChanged;
+                sessionViewModel.IsBusyChanged -= current.OnSessionIsBusyChanged;
             current = this;
-            sessionViewModel.IsBusyChanged += OnMainViewModelIsBusyChanged;
+            sessionViewModel.IsBusyChanged += OnSessionIsBusyChanged;
 
             // Unsubscribing first keeps at most one subscription for this instance; when the first
             // sync finishes, login is retried automatically with the entered credentials.
@@ -51,7 +51,7 @@ namespace Selvenor.Smartscan.ViewModels
                 });
         }
 
-        private void OnMainViewModelIsBusyChanged(object sender, EventArgs eventArgs)
+        private void OnSessionIsBusyChanged(object sender, EventArgs eventArgs)
         {
             IsBusy = sessionViewModel.IsBusy;
         }

@@ -14,7 +14,7 @@ namespace Selvenor.Smartscan.ViewModels
     internal class MenuViewModel : BaseViewModel
     {
         public static readonly string MenuItemsPropertyName = nameof(MenuItems);
-        public static readonly string SelectedItemPropertyName = nameof(SelectedMenuItem);
+        public static readonly string SelectedMenuItemPropertyName = nameof(SelectedMenuItem);
 
         private List<MenuPageItem> menuItems;
         private MenuPageItem selectedMenuItem;
@@ -69,7 +69,7 @@ namespace Selvenor.Smartscan.ViewModels
         public MenuPageItem SelectedMenuItem
         {
             get => selectedMenuItem;
-            set => SetProperty(ref selectedMenuItem, value, SelectedItemPropertyName);
+            set => SetProperty(ref selectedMenuItem, value, SelectedMenuItemPropertyName);
         }
 
         #endregion

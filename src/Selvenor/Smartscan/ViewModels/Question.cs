@@ -52,11 +52,11 @@ namespace Selvenor.Smartscan.ViewModels
                     else if ((AnswerWidget == (int)AnswerWidgetEnum.Notes ||
                               AnswerWidget == (int)AnswerWidgetEnum.TextBox) && !string.IsNullOrEmpty(AnswerText))
                     {
-                        sb.Append($"{AnswerText}");
+                        sb.Append(AnswerText);
                     }
                     if (AnswerWidget == (int)AnswerWidgetEnum.DatePicker && AnswerDate != DateTime.MinValue)
                     {
-                        sb.Append($"{AnswerDate.ToString("MM-dd-yyyy")}");
+                        sb.Append(AnswerDate.ToString("MM-dd-yyyy"));
                     }
                 }
                 else if (AnswerType == (int)AnswerTypeEnum.SingleChoice || AnswerType == (int)AnswerTypeEnum.MultiChoice)
@@ -64,7 +64,7 @@ namespace Selvenor.Smartscan.ViewModels
                     if (HasAnswer())
                     {
                         var userAnsw = AnswerSelected[0].Text;
-                        sb.Append($"{userAnsw}");
+                        sb.Append(userAnsw);
                         for (int i = 1; i < AnswerSelected.Count; i++)
                         {
                             userAnsw = AnswerSelected[i].Text;
@@ -75,7 +75,7 @@ namespace Selvenor.Smartscan.ViewModels
 
                 if (HasNotes && !string.IsNullOrEmpty(AnswerNotes))
                 {
-                    sb.Append($" [+]");
+                    sb.Append(" [+]");
                 }
 
                 return sb.ToString();

@@ -78,7 +78,7 @@ namespace Selvenor.Smartscan.ViewModels
 
                     if (scannedText == null)
                     {
-                        await Dialog.AlertAsync($"Invalid scanned data.", "Error");
+                        await Dialog.AlertAsync("Invalid scanned data.", "Error");
                         return;
                     }
 
@@ -87,7 +87,7 @@ namespace Selvenor.Smartscan.ViewModels
                     var item = dataManager.GetItem(scannedText.Id.Value, false);
                     if (item == null)
                     {
-                        await Dialog.AlertAsync($"Item not found.", "Error");
+                        await Dialog.AlertAsync("Item not found.", "Error");
                         return;
                     }
 

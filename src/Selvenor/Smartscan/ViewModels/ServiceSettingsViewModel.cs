@@ -186,7 +186,7 @@ namespace Selvenor.Smartscan.ViewModels
             try
             {
                 var localStorage = PCLStorage.FileSystem.Current.LocalStorage;
-                var existsRes = await localStorage.CheckExistsAsync("log.txt");
+                var existsRes = await localStorage.CheckExistsAsync(SessionViewModel.LogFilename);
                 if (existsRes == PCLStorage.ExistenceCheckResult.NotFound)
                 {
                     Dialog.Toast("No log yet.");
@@ -198,7 +198,7 @@ namespace Selvenor.Smartscan.ViewModels
                 var time = DateTimeOffset.UtcNow.ToString("yyyyMMdd_HHmmss", System.Globalization.CultureInfo.InvariantCulture);
                 // Splitting on the dot gives ["log", "txt"], so the upload name keeps the
                 // extension after the tenant and time stamp.
-                var fileParts = "log.txt".Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);   // remove .txt
+                var fileParts = SessionViewModel.LogFilename.Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);   // remove .txt
                 // For tenant acronym ABC at 09:05:07 UTC on 3 March 2024 this gives
                 // "log_ABC_20240303_090507.txt".
                 var fileName = String.Format(@"{0}_{1}_{2}.{3}", fileParts[0], SessionViewModel.Tenant?.Acronym, time, fileParts[1]);
@@ -206,7 +206,7 @@ namespace Selvenor.Smartscan.ViewModels
                 var cloudStorage = DependencyService.Get<ICloudStorage>();
                 // Upload reports failure by returning an exception instead of throwing it; it is
                 // rethrown so that one catch handles logging and the error message.
-                var ex = await cloudStorage.Upload(System.IO.Path.Combine(localStorage.Path, "log.txt"), "log.txt", null, fileName); // Dropbox
+                var ex = await cloudStorage.Upload(System.IO.Path.Combine(localStorage.Path, SessionViewModel.LogFilename), SessionViewModel.LogFilename, null, fileName); // Dropbox
                 if (ex != null)
                 {
                     throw ex;

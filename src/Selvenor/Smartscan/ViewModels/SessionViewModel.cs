@@ -27,7 +27,7 @@ namespace Selvenor.Smartscan.ViewModels
 
         public static readonly string AssigneeIdPropertyName = nameof(AssigneeId);
         public static readonly string CustomerIdPropertyName = nameof(CustomerId);
-        public static readonly string DataSyncErrorMsg = $"An error occured during data sync. Please check your connection and try again.";
+        public static readonly string DataSyncErrorMsg = "An error occured during data sync. Please check your connection and try again.";
         public static readonly string DivisionIdPropertyName = nameof(DivisionId);
         public static readonly string InspectionTypeIdPropertyName = nameof(InspectionTypeId);
         public static readonly string JobNumberPropertyName = nameof(JobNumber);
@@ -171,8 +171,7 @@ namespace Selvenor.Smartscan.ViewModels
 
         public async Task<bool> SyncAsync()
         {
-            var result = await SyncAsync(User.UserName, User.Password, Tenant.ID);
-            return result;
+            return await SyncAsync(User.UserName, User.Password, Tenant.ID);
         }
 
         /// <summary>
@@ -193,8 +192,7 @@ namespace Selvenor.Smartscan.ViewModels
             // start synching all tables if user input is provided
             if (remoteTenantId > 0)
             {
-                var result = await SyncAsync(username, password, remoteTenantId);
-                return result;
+                return await SyncAsync(username, password, remoteTenantId);
             }
             // A remote id of 0 or less is treated as no tenant and returns false without syncing.
             return false;

@@ -109,7 +109,7 @@ namespace Selvenor.Smartscan.ViewModels
                 var rootFolder = FileSystem.Current.LocalStorage;        // PClStorage
                 // The file is fetched before deletion, so a missing database throws and goes to
                 // the error handler without recreating or logging out.
-                var dbFile = await rootFolder.GetFileAsync("scdb.sqlite");
+                var dbFile = await rootFolder.GetFileAsync(SessionViewModel.DatabaseName);
                 await dbFile.DeleteAsync();
                 // An empty database is created right after deleting the old one, so the app is
                 // never left without a database file.
@@ -140,7 +140,7 @@ namespace Selvenor.Smartscan.ViewModels
             try
             {
                 var localStorage = FileSystem.Current.LocalStorage;
-                var existsRes = await localStorage.CheckExistsAsync("log.txt");
+                var existsRes = await localStorage.CheckExistsAsync(SessionViewModel.LogFilename);
                 if (existsRes == ExistenceCheckResult.NotFound)
                 {
                     Dialog.Toast("No log yet.");
@@ -152,13 +152,13 @@ namespace Selvenor.Smartscan.ViewModels
                 var time = DateTimeOffset.UtcNow.ToString("yyyyMMdd_HHmmss", System.Globalization.CultureInfo.InvariantCulture);
                 // Yields ["log", "txt"], which the format below rejoins with tenant and UTC time
                 // stamp.
-                var fileParts = "log.txt".Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);   // remove .txt
+                var fileParts = SessionViewModel.LogFilename.Split(".".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);   // remove .txt
                 var fileName = String.Format(@"{0}_{1}_{2}.{3}", fileParts[0], SessionViewModel.Tenant.Acronym, time, fileParts[1]);
 
                 var cloudStorage = DependencyService.Get<ICloudStorage>();
                 // Returns an exception on failure instead of throwing, so it is rethrown to reach
                 // the catch.
-                var ex = await cloudStorage.Upload(System.IO.Path.Combine(localStorage.Path, "log.txt"), "log.txt", null, fileName); // Dropbox
+                var ex = await cloudStorage.Upload(System.IO.Path.Combine(localStorage.Path, SessionViewModel.LogFilename), SessionViewModel.LogFilename, null, fileName); // Dropbox
                 if (ex != null)
                 {
                     throw ex;

@@ -37,9 +37,9 @@ namespace Selvenor.Smartscan.ViewModels
 
                 // A missing Id makes this cast throw, which shows the generic error. The same
                 // holds for DivisionId, CustomerId, ExamTypeId and PeriodicityId below.
-                var itemInCloud = dataManager.GetItem((Guid) scannedText.Id, false);
+                var item = dataManager.GetItem((Guid) scannedText.Id, false);
 
-                if (itemInCloud == null)
+                if (item == null)
                 {
                     await Dialog.AlertAsync("Item not found.", "Error");
                     return;
