@@ -39,7 +39,7 @@ namespace Selvenor.Smartscan.Services
             if (configuredUri != null)
                 context.SetServiceUri(configuredUri);
             context.Progress += (sender, e) => Device.BeginInvokeOnMainThread(() =>
-                MessagingCenter.Send(this, "SyncProgress", Tuple.Create(e.Stage, e.Elapsed)));
+                MessagingCenter.Send(this, Messages.SyncProgress, Tuple.Create(e.Stage, e.Elapsed)));
         }
 
         public SQLiteConfiguration Configuration => context.Configuration;
@@ -112,9 +112,9 @@ namespace Selvenor.Smartscan.Services
             {
                 var error = dataStats.Error ?? fileStats?.Error;
                 if (error != null)
-                    MessagingCenter.Send(this, "SyncError", error);
-                MessagingCenter.Send(this, "SyncEnded");
-                MessagingCenter.Send(this, "SyncCompleted", result);
+                    MessagingCenter.Send(this, Messages.SyncError, error);
+                MessagingCenter.Send(this, Messages.SyncEnded);
+                MessagingCenter.Send(this, Messages.SyncCompleted, result);
             });
             return result;
         }
@@ -152,7 +152,7 @@ namespace Selvenor.Smartscan.Services
             }
             stats.EndTime = DateTime.Now;
             Device.BeginInvokeOnMainThread(() =>
-                MessagingCenter.Send(this, "SyncProgress", Tuple.Create("EndingSync", stats.EndTime - stats.StartTime)));
+                MessagingCenter.Send(this, Messages.SyncProgress, Tuple.Create("EndingSync", stats.EndTime - stats.StartTime)));
             return stats;
         }
 

@@ -65,7 +65,7 @@ namespace Selvenor.Smartscan.ViewModels
                 ShowSuccessToast("Assignee successfully saved.");
                 // Sent after the insert so listeners get the new ID and name and can offer it as a
                 // choice straight away.
-                MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, "AssigneeAdded", new SelectOption<Guid>(assignee.ID, assignee.Name));
+                MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, Messages.AssigneeAdded, new SelectOption<Guid>(assignee.ID, assignee.Name));
                 if (renew)
                 {
                     // Clearing the name readies the form for the next entry without leaving the

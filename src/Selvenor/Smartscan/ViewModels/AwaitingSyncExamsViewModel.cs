@@ -32,8 +32,8 @@ namespace Selvenor.Smartscan.ViewModels
             syncService = DependencyService.Get<ISyncService>();
             // Drops any tab-selection subscriptions this instance holds; this class adds none of
             // its own.
-            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,"ItemsTabPageSelected");
-            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,"ExamsTabPageSelected");
+            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,Messages.ItemsTabPageSelected);
+            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,Messages.ExamsTabPageSelected);
         }
 
         public bool ExamCanLoadMore

@@ -42,14 +42,14 @@ namespace Selvenor.Smartscan.ViewModels
 
             // Unsubscribing first keeps a subscription made earlier on this instance from being
             // registered twice.
-            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,"ItemsTabPageSelected");
-            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,"ExamsTabPageSelected");
-            MessagingCenter.Subscribe<AwaitingSyncPage>(this, "ItemsTabPageSelected",
+            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,Messages.ItemsTabPageSelected);
+            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this,Messages.ExamsTabPageSelected);
+            MessagingCenter.Subscribe<AwaitingSyncPage>(this, Messages.ItemsTabPageSelected,
                 (awPage) =>
                 {
                     CurrentPage = "Items";
                 });
-            MessagingCenter.Subscribe<AwaitingSyncPage>(this, "ExamsTabPageSelected",
+            MessagingCenter.Subscribe<AwaitingSyncPage>(this, Messages.ExamsTabPageSelected,
                 (awPage) =>
                 {
                     CurrentPage = "Exams";

@@ -586,7 +586,7 @@ namespace Selvenor.Smartscan.ViewModels
                 Queue.Remove(SelectedItem);
                 // SelectedItem still refers to the removed item here, so subscribers receive its
                 // ID.
-                MessagingCenter.Send<BaseViewModel, Guid>(this, "ItemDequeued", SelectedItem.ID);
+                MessagingCenter.Send<BaseViewModel, Guid>(this, Messages.ItemDequeued, SelectedItem.ID);
 
                 var nextItem = Queue.FirstOrDefault();
                 if (nextItem == null)
@@ -649,7 +649,7 @@ namespace Selvenor.Smartscan.ViewModels
 
             // The exam is rebuilt only when the item being edited is the selected one; otherwise
             // the update is ignored.
-            MessagingCenter.Subscribe<BaseViewModel, Guid>(this, "ItemUpdated", async(viewModel, itemId) =>
+            MessagingCenter.Subscribe<BaseViewModel, Guid>(this, Messages.ItemUpdated, async(viewModel, itemId) =>
             {
                 try
                 {

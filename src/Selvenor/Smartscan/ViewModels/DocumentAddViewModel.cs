@@ -227,7 +227,7 @@ namespace Selvenor.Smartscan.ViewModels
                 localDoc.ContentType = ContentTypeFromExt(ext);
                 // The page that owns the document list must subscribe to "AddDocument" with sender
                 // type BaseViewModel, or the new document is lost.
-                MessagingCenter.Send<BaseViewModel, LocalDocumentDto>(this, "AddDocument", localDoc);
+                MessagingCenter.Send<BaseViewModel, LocalDocumentDto>(this, Messages.AddDocument, localDoc);
 
                 await NavigationService.RemoveLastFromBackStackAsync();
             }

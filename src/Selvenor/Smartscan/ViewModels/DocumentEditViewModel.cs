@@ -155,7 +155,7 @@ namespace Selvenor.Smartscan.ViewModels
                 this.document.Title = this.title;
                 this.document.Summary = this.summary;
 
-                MessagingCenter.Send<BaseViewModel, DocumentDto>(this, "UpdateDocument", this.document);
+                MessagingCenter.Send<BaseViewModel, DocumentDto>(this, Messages.UpdateDocument, this.document);
 
                 await NavigationService.RemoveLastFromBackStackAsync();
             }
@@ -176,7 +176,7 @@ namespace Selvenor.Smartscan.ViewModels
             {
                 // Sends the same DocumentDto instance that was passed in, so subscribers can find
                 // it in their lists by reference.
-                MessagingCenter.Send<BaseViewModel, DocumentDto>(this, "RemoveDocument", this.Document);
+                MessagingCenter.Send<BaseViewModel, DocumentDto>(this, Messages.RemoveDocument, this.Document);
 
                 await NavigationService.RemoveLastFromBackStackAsync();
             }

@@ -44,13 +44,13 @@ namespace Selvenor.Smartscan.ViewModels
             // Unsubscribing first means a new instance takes over these messages. MessagingCenter
             // keys subscriptions by subscriber, so this only clears earlier registrations made for
             // this same instance.
-            MessagingCenter.Unsubscribe<BaseViewModel, LocalDocumentDto>(this, "AddDocument");
-            MessagingCenter.Unsubscribe<BaseViewModel, DocumentDto>(this, "UpdateDocument");
-            MessagingCenter.Unsubscribe<BaseViewModel, DocumentDto>(this, "RemoveDocument");
+            MessagingCenter.Unsubscribe<BaseViewModel, LocalDocumentDto>(this, Messages.AddDocument);
+            MessagingCenter.Unsubscribe<BaseViewModel, DocumentDto>(this, Messages.UpdateDocument);
+            MessagingCenter.Unsubscribe<BaseViewModel, DocumentDto>(this, Messages.RemoveDocument);
 
             // A null payload is ignored. The local record is copied into a DocumentDto and kept in
             // Local, so a later remove can find the file on disk.
-            MessagingCenter.Subscribe<BaseViewModel, LocalDocumentDto>(this, "AddDocument", (viewModel, doc) =>
+            MessagingCenter.Subscribe<BaseViewModel, LocalDocumentDto>(this, Messages.AddDocument, (viewModel, doc) =>
             {
                 if (doc == null)
                 {
@@ -76,7 +76,7 @@ namespace Selvenor.Smartscan.ViewModels
             // The updated document replaces whatever SelectedItem currently is, not a match on the
             // payload's ID. The selection must still point at the edited item when this message
             // arrives.
-            MessagingCenter.Subscribe<BaseViewModel, DocumentDto>(this, "UpdateDocument", (viewModel, doc) =>
+            MessagingCenter.Subscribe<BaseViewModel, DocumentDto>(this, Messages.UpdateDocument, (viewModel, doc) =>
             {
                 if (doc == null)
                 {
@@ -96,7 +96,7 @@ namespace Selvenor.Smartscan.ViewModels
 
             // The handler is an async lambda, so the list is updated only after the file delete
             // finishes. Any exception it throws is not seen by the sender.
-            MessagingCenter.Subscribe<BaseViewModel, DocumentDto>(this, "RemoveDocument", (async (viewModel, doc) =>
+            MessagingCenter.Subscribe<BaseViewModel, DocumentDto>(this, Messages.RemoveDocument, (async (viewModel, doc) =>
                {
                    if (doc == null)
                    {

@@ -68,21 +68,21 @@ namespace Selvenor.Smartscan.ViewModels
             this.sessionViewModel = SessionViewModel.Instance;
             this.dataManager = DependencyService.Get<IDataManager>();
             this.syncService = DependencyService.Get<ISyncService>();
-            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this, "OverdueTabPageSelected");
-            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this, "TodaydueTabPageSelected");
-            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this, "SoondueTabPageSelected");
+            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this, Messages.OverdueTabPageSelected);
+            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this, Messages.TodaydueTabPageSelected);
+            MessagingCenter.Unsubscribe<AwaitingSyncPage>(this, Messages.SoondueTabPageSelected);
 
-            MessagingCenter.Subscribe<ExamsDuePage>(this, "OverdueTabPageSelected", duePage =>
+            MessagingCenter.Subscribe<ExamsDuePage>(this, Messages.OverdueTabPageSelected, duePage =>
             {
                 this.CurrentPage = "Overdue";
             });
 
-            MessagingCenter.Subscribe<ExamsDuePage>(this, "TodaydueTabPageSelected", duePage =>
+            MessagingCenter.Subscribe<ExamsDuePage>(this, Messages.TodaydueTabPageSelected, duePage =>
             {
                 this.CurrentPage = "Todaydue";
             });
 
-            MessagingCenter.Subscribe<ExamsDuePage>(this, "SoondueTabPageSelected", duePage =>
+            MessagingCenter.Subscribe<ExamsDuePage>(this, Messages.SoondueTabPageSelected, duePage =>
             {
                 this.CurrentPage = "Soondue";
             });

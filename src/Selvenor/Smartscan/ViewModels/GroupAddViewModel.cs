@@ -104,15 +104,15 @@ namespace Selvenor.Smartscan.ViewModels
                 // listen for per type.
                 if (type == GroupTypeEnum.Description)
                 {
-                    MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, "DescriptionAdded", new SelectOption<Guid>(newGroup.ID, newGroup.Name));
+                    MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, Messages.DescriptionAdded, new SelectOption<Guid>(newGroup.ID, newGroup.Name));
                 }
                 else if (type == GroupTypeEnum.SubGroup)
                 {
-                    MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, "SubGroupAdded", new SelectOption<Guid>(newGroup.ID, newGroup.Name));
+                    MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, Messages.SubGroupAdded, new SelectOption<Guid>(newGroup.ID, newGroup.Name));
                 }
                 else
                 {
-                    MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, "GroupAdded", new SelectOption<Guid>(newGroup.ID, newGroup.Name));
+                    MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, Messages.GroupAdded, new SelectOption<Guid>(newGroup.ID, newGroup.Name));
                 }
             }
             catch (Exception exception)

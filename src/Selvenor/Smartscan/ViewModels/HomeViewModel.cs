@@ -59,15 +59,15 @@ namespace Selvenor.Smartscan.ViewModels
 
             // Unsubscribing before subscribing keeps one handler per message for this instance. A
             // second call to the constructor setup would otherwise deliver each message twice.
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "AssigneeAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "LocationAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "SubLocationAdded");
-            MessagingCenter.Unsubscribe<HomePage>(this, "BackButtonPressed");
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.AssigneeAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.LocationAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.SubLocationAdded);
+            MessagingCenter.Unsubscribe<HomePage>(this, Messages.BackButtonPressed);
 
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "AssigneeAdded", OnAssigneeAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "LocationAdded", OnLocationAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "SubLocationAdded", OnSubLocationAdded);
-            MessagingCenter.Subscribe<HomePage>(this, "BackButtonPressed", OnBackButtonPressed);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.AssigneeAdded, OnAssigneeAdded);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.LocationAdded, OnLocationAdded);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.SubLocationAdded, OnSubLocationAdded);
+            MessagingCenter.Subscribe<HomePage>(this, Messages.BackButtonPressed, OnBackButtonPressed);
 
             // The defaults are built in dependency order. Locations and assignees are looked up by
             // the chosen customer, and sub-locations by both location and customer. Reordering

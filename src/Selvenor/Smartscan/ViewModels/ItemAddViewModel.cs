@@ -82,16 +82,16 @@ namespace Selvenor.Smartscan.ViewModels
             barcodeService = DependencyService.Get<IBarcodeService>();
             // Unsubscribing before subscribing means this instance holds exactly one handler per
             // message, so one "Added" message inserts and selects the new option once.
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "AssigneeAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "GroupAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "SubGroupAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "DescriptionAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "ManufacturerAdded");
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "AssigneeAdded", OnAssigneeAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "GroupAdded", OnGroupAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "SubGroupAdded", OnSubGroupAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "DescriptionAdded", OnDescriptionAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "ManufacturerAdded", OnManufacturerAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.AssigneeAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.GroupAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.SubGroupAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.DescriptionAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.ManufacturerAdded);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.AssigneeAdded, OnAssigneeAdded);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.GroupAdded, OnGroupAdded);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.SubGroupAdded, OnSubGroupAdded);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.DescriptionAdded, OnDescriptionAdded);
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.ManufacturerAdded, OnManufacturerAdded);
             Init();
         }
 
@@ -458,7 +458,7 @@ namespace Selvenor.Smartscan.ViewModels
                 dataManager.InsertItem(item);
                 // Other view models learn of the new item through this message, keyed by the
                 // generated item ID.
-                MessagingCenter.Send<BaseViewModel, Guid>(this, "ItemAdded", item.ID);
+                MessagingCenter.Send<BaseViewModel, Guid>(this, Messages.ItemAdded, item.ID);
                 ShowSuccessToast("Item successfully saved!");
                 // Only the per-item identifiers are cleared. Group, location, assignee,
                 // manufacturer and custom field answers stay set for the next entry.
@@ -495,7 +495,7 @@ namespace Selvenor.Smartscan.ViewModels
 
                 Item item = ToModel();
                 dataManager.InsertItem(item);
-                MessagingCenter.Send<BaseViewModel, Guid>(this, "ItemAdded", item.ID);
+                MessagingCenter.Send<BaseViewModel, Guid>(this, Messages.ItemAdded, item.ID);
                 ShowSuccessToast("Item successfully saved!");
                 // After saving, this screen is removed from the navigation back stack.
                 await NavigationService.RemoveLastFromBackStackAsync();

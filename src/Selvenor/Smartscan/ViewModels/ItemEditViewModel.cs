@@ -101,21 +101,21 @@ namespace Selvenor.Smartscan.ViewModels
 
             // Any existing subscription held by this instance is removed before subscribing, so
             // each message reaches this instance through one handler only.
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "AssigneeAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "GroupAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "SubGroupAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "DescriptionAdded");
-            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, "ManufacturerAdded");
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.AssigneeAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.GroupAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.SubGroupAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.DescriptionAdded);
+            MessagingCenter.Unsubscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.ManufacturerAdded);
 
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "AssigneeAdded",
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.AssigneeAdded,
                 OnAssigneeAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "GroupAdded",
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.GroupAdded,
                 OnGroupAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "SubGroupAdded",
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.SubGroupAdded,
                 OnSubGroupAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "DescriptionAdded",
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.DescriptionAdded,
                 OnDescriptionAdded);
-            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, "ManufacturerAdded",
+            MessagingCenter.Subscribe<BaseViewModel, SelectOption<Guid>>(this, Messages.ManufacturerAdded,
                 OnManufacturerAdded);
 
             // The id is stored before Load, because Load reads it to fetch the item.
@@ -618,7 +618,7 @@ namespace Selvenor.Smartscan.ViewModels
 
                 // Other view models learn of the change through the "ItemUpdated" message, which
                 // carries the item's id.
-                MessagingCenter.Send<BaseViewModel, Guid>(this, "ItemUpdated", item.ID);
+                MessagingCenter.Send<BaseViewModel, Guid>(this, Messages.ItemUpdated, item.ID);
 
                 ShowSuccessToast("Item successfully saved.");
 

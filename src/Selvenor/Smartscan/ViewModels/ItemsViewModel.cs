@@ -49,14 +49,14 @@ namespace Selvenor.Smartscan.ViewModels
 
       // Unsubscribing before subscribing keeps one handler per message for this instance, even if
       // the constructor runs on the same object again.
-      MessagingCenter.Unsubscribe<BaseViewModel, Guid>(this, "ItemAdded");
-      MessagingCenter.Unsubscribe<ItemsPage>(this, "ItemsLookupPageSelected");
-      MessagingCenter.Unsubscribe<ItemsPage>(this, "ItemsPageAppearing");
-      MessagingCenter.Subscribe<BaseViewModel, Guid>(this, "ItemAdded",
+      MessagingCenter.Unsubscribe<BaseViewModel, Guid>(this, Messages.ItemAdded);
+      MessagingCenter.Unsubscribe<ItemsPage>(this, Messages.ItemsLookupPageSelected);
+      MessagingCenter.Unsubscribe<ItemsPage>(this, Messages.ItemsPageAppearing);
+      MessagingCenter.Subscribe<BaseViewModel, Guid>(this, Messages.ItemAdded,
         (BaseViewModel mv, Guid itemId) => OnQueueItem(itemId));
-      MessagingCenter.Subscribe<ItemsPage>(this, "ItemsLookupPageSelected",
+      MessagingCenter.Subscribe<ItemsPage>(this, Messages.ItemsLookupPageSelected,
         (ItemsPage itemsPage) => OnItemsLookupPageSelected());
-      MessagingCenter.Subscribe<ItemsPage>(this, "ItemsPageAppearing",
+      MessagingCenter.Subscribe<ItemsPage>(this, Messages.ItemsPageAppearing,
         (ItemsPage itemsPage) => OnItemsPageAppearing());
       // Loading more stays off until a search or a lookup has filled a first page.
       CanLoadMoreSearch = false;

@@ -144,7 +144,7 @@ namespace Selvenor.Smartscan.ViewModels
                 ShowSuccessToast("Location successfully saved.");
                 // Listeners tell top-level and sub-location adds apart only by this message name,
                 // and receive the new ID and name so they can select the new entry.
-                MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, IsSubLocation ? "SubLocationAdded" : "LocationAdded", new SelectOption<Guid>(model.ID, model.Name));
+                MessagingCenter.Send<BaseViewModel, SelectOption<Guid>>(this, IsSubLocation ? Messages.SubLocationAdded : Messages.LocationAdded, new SelectOption<Guid>(model.ID, model.Name));
                 if (renew)
                 {
                     // Only the name is cleared, so the address fields carry over into the next

@@ -43,8 +43,8 @@ namespace Selvenor.Smartscan.ViewModels
 
             // Unsubscribing first keeps at most one subscription for this instance; when the first
             // sync finishes, login is retried automatically with the entered credentials.
-            MessagingCenter.Unsubscribe<SyncViewModel>(this, "InitialSyncDone");
-            MessagingCenter.Subscribe<SyncViewModel>(this, "InitialSyncDone",
+            MessagingCenter.Unsubscribe<SyncViewModel>(this, Messages.InitialSyncDone);
+            MessagingCenter.Subscribe<SyncViewModel>(this, Messages.InitialSyncDone,
                 async (sender) =>
                 {
                     await ExecuteLoginCommand();

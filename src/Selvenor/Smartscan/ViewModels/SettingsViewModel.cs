@@ -202,7 +202,7 @@ namespace Selvenor.Smartscan.ViewModels
 				// sent only after the page is removed, letting listeners go on with login.
 				if (SessionViewModel.IsLoggingIn)
 				{
-					MessagingCenter.Send(this, "InitialSyncDone");
+					MessagingCenter.Send(this, Messages.InitialSyncDone);
 				}
 			}
 			catch (Exception ex)

@@ -73,7 +73,7 @@ namespace Selvenor.Smartscan.ViewModels
                 // "InitialSyncDone" message lets the login flow continue.
                 if (SessionViewModel.IsLoggingIn)
                 {
-                    MessagingCenter.Send(this, "InitialSyncDone");
+                    MessagingCenter.Send(this, Messages.InitialSyncDone);
                 }
             }
             catch (Exception e)
@@ -95,13 +95,13 @@ namespace Selvenor.Smartscan.ViewModels
         {
             // The error is only shown and logged here; IsBusy stays true until SyncCompleted or
             // the second "endingsync".
-            MessagingCenter.Subscribe<SyncService, Exception>(sessionViewModel, "SyncError", (sender, ex) =>
+            MessagingCenter.Subscribe<SyncService, Exception>(sessionViewModel, Messages.SyncError, (sender, ex) =>
             {
                 Message = "Sync error" + Environment.NewLine + SessionViewModel.DataSyncErrorMsg;
                 Log.Error(ex: ex);
             });
             
-            MessagingCenter.Subscribe<SyncService, Tuple<string, TimeSpan>>(sessionViewModel, "SyncProgress", (sender, progress) =>
+            MessagingCenter.Subscribe<SyncService, Tuple<string, TimeSpan>>(sessionViewModel, Messages.SyncProgress, (sender, progress) =>
             {
                 // The first progress message starts the stopwatch and resets the counters, so that
                 // phase always shows a zero duration.
@@ -194,9 +194,9 @@ namespace Selvenor.Smartscan.ViewModels
                 Message = message;
             });
             
-            MessagingCenter.Subscribe<SyncService>(sessionViewModel, "SyncEnded", sender => { Message = "Sync end."; });
+            MessagingCenter.Subscribe<SyncService>(sessionViewModel, Messages.SyncEnded, sender => { Message = "Sync end."; });
             
-            MessagingCenter.Subscribe<SyncService, Tuple<ICacheRefreshStatistics, ICacheRefreshStatistics>>(sessionViewModel, "SyncCompleted", (sender, stats) =>
+            MessagingCenter.Subscribe<SyncService, Tuple<ICacheRefreshStatistics, ICacheRefreshStatistics>>(sessionViewModel, Messages.SyncCompleted, (sender, stats) =>
             {
                 // Any failure while building the summary is reduced to a generic message so the
                 // handler does not throw.
@@ -213,10 +213,10 @@ namespace Selvenor.Smartscan.ViewModels
 
         private void UnsubscribeEvents()
         {
-            MessagingCenter.Unsubscribe<SyncService, Exception>(sessionViewModel, "SyncError");
-            MessagingCenter.Unsubscribe<SyncService, Tuple<ICacheRefreshStatistics, ICacheRefreshStatistics>>(sessionViewModel, "SyncCompleted");
-            MessagingCenter.Unsubscribe<SyncService>(sessionViewModel, "SyncEnded");
-            MessagingCenter.Unsubscribe<SyncService, Tuple<string, TimeSpan>>(sessionViewModel, "SyncProgress");
+            MessagingCenter.Unsubscribe<SyncService, Exception>(sessionViewModel, Messages.SyncError);
+            MessagingCenter.Unsubscribe<SyncService, Tuple<ICacheRefreshStatistics, ICacheRefreshStatistics>>(sessionViewModel, Messages.SyncCompleted);
+            MessagingCenter.Unsubscribe<SyncService>(sessionViewModel, Messages.SyncEnded);
+            MessagingCenter.Unsubscribe<SyncService, Tuple<string, TimeSpan>>(sessionViewModel, Messages.SyncProgress);
         }
 
         /// <summary>

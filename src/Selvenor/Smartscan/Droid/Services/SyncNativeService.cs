@@ -48,7 +48,7 @@ namespace Selvenor.Smartscan.Droid.Services
                     if (cts.IsCancellationRequested)
                     {
                         var error = new System.OperationCanceledException("Sync operation canceled");
-                        MessagingCenter.Send((Selvenor.Smartscan.Services.SyncService)syncService, "SyncError", (Exception)error);
+                        MessagingCenter.Send((Selvenor.Smartscan.Services.SyncService)syncService, ViewModels.Messages.SyncError, (Exception)error);
                     }
                 }
 
