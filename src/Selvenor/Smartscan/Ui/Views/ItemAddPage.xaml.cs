@@ -156,12 +156,10 @@ namespace Selvenor.Smartscan.Ui.Views
 
 		static TableSection CreateFieldsSection()
 		{
-			var section = new TableSection
+			return new TableSection
 			{
 				Title = "Specific features",
 			};
-
-			return section;
 		}
 
 		static ViewCell CreateExtFieldsCell(System.Collections.IEnumerable extFields)
@@ -173,12 +171,10 @@ namespace Selvenor.Smartscan.Ui.Views
 			grid.SetBinding(BindableObject.BindingContextProperty, "ExtFields");
 			LayoutExtFields(grid, extFields);
 
-			var cell = new ViewCell
+			return new ViewCell
 			{
 				View = grid,
 			};
-
-			return cell;
 		}
 
 		static ViewCell CreateGroupExtFieldsCell(System.Collections.IEnumerable groupExtFields)
@@ -189,12 +185,10 @@ namespace Selvenor.Smartscan.Ui.Views
 			grid.SetBinding(BindableObject.BindingContextProperty, "GroupExtFields");
 			LayoutExtFields(grid, groupExtFields);
 
-			var cell = new ViewCell
+			return new ViewCell
 			{
 				View = grid,
 			};
-
-			return cell;
 		}
 	}
 }
